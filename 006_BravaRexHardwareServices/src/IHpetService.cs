@@ -1,0 +1,25 @@
+using System;
+
+namespace BravaRex.HardwareServices
+{
+    /// <summary>
+    /// Selects which timer register is accessed; the value is a register selector passed to the
+    /// service, not a byte address.
+    /// </summary>
+    public enum HpetOffset : uint
+    {        
+        HpetGeneral = 0x00,
+        HpetConfig = 0x01,
+        HpetCounter = 0x02
+    };
+
+
+    public interface IHpetService
+    {
+
+        UInt32 WriteHpetOffset(HpetOffset offset, UInt64 value,
+                uint dataWidthInBytes);
+
+        Byte[] ReadHpetOffset(HpetOffset offset, UInt32 dataWidthInBytes);
+    }
+}
