@@ -181,11 +181,11 @@ namespace Interop.IccProxy {
         }
         
         /// <summary>
-        /// Dispose calls Finalize and then SuppressFinalize, so the finalization logic runs at most
-        /// once per object.
+        /// Dispose runs the finalizer's release and then SuppressFinalize, so the release runs at
+        /// most once per object.
         /// </summary>
         public void Dispose() {
-            this.Finalize();
+            this.ReleaseConnections();
             System.GC.SuppressFinalize(this);
         }
     }
@@ -463,6 +463,8 @@ namespace Interop.IccProxy {
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
         [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.I4)]
         public virtual extern _ICC_LIB_STATUS IccLibGetDefaultBootSettingsEx([System.Runtime.InteropServices.InAttribute()] byte clockId, out _ICC_CLOCK_SETTINGSEx clockSettings);
+        
+        public virtual extern event _IIccProxyClockManipulationsEvents_IccLibClockChangedEventHandler IccLibClockChanged;
     }
     
     [System.Runtime.InteropServices.ComImportAttribute()]
