@@ -5,6 +5,7 @@ using BravaRex.Common;
 using BravaRex.HardwareAccess;
 using BravaRex.HardwareAccessInterfaces;
 using MineMex.Common;
+using Log = BravaRex.Common.Log;
 
 namespace BravaRex.XtuApplication
 {

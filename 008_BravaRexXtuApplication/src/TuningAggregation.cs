@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BravaRex.Common;
 using BravaRex.HardwareAccessInterfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BravaRex.XtuApplication
 {

@@ -9,7 +9,7 @@ namespace BravaRex.XtuApplication
     using BravaRex.Common.Privileges;
     using BravaRex.HardwareAccessInterfaces;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Performs the monitoring functions of the application

@@ -41,6 +41,11 @@ namespace BravaRex.HardwareAccess
         uint ReadMailboxValue(MailboxFieldId fieldId);
 
         /// <summary>
+        /// Reads the value of a mailbox command, given by its MailboxCommand number.
+        /// </summary>
+        uint ReadMailboxValue(uint command);
+
+        /// <summary>
         /// The returned uint is a completion code.
         /// </summary>
         uint WriteMailboxValue(MailboxFieldId fieldId, uint value);

@@ -31,6 +31,16 @@ namespace BravaRex.HardwareAccess
 
         ProcessorModel ProcessorModel { get; }
 
+        /// <summary>
+        /// Gets the platform id the processor reports.
+        /// </summary>
+        ulong ProcessorPlatformId { get; }
+
+        /// <summary>
+        /// Gets what the processor supports and which market it is for.
+        /// </summary>
+        ProcessorConstants ProcessorConstants { get; }
+
         uint NumPhysicalCpuCores { get; }
 
         uint NumLogicalCpuCores { get; }

@@ -23,7 +23,22 @@ namespace BravaRex.HardwareAccessInterfaces
         /// </summary>
         Success,
 
-        Failure
+        /// <summary>
+        /// The write was handled and changed the device; the same value as Success.
+        /// </summary>
+        OperationCompletedWithDeviceChange = Success,
+
+        Failure,
+
+        /// <summary>
+        /// The write failed; the same value as Failure.
+        /// </summary>
+        Failed = Failure,
+
+        /// <summary>
+        /// The write was handled and left the device as it was.
+        /// </summary>
+        OperationCompletedNoDeviceChange,
     }
 
     /// <summary>

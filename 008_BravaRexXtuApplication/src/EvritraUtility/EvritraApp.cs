@@ -6,7 +6,7 @@ namespace BravaRex.XtuApplication.EvritraUtility
     using System.Threading;
     using Common;
     using HardwareAccess;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     ///     Class implements the core LOKOC functionality

@@ -8,7 +8,7 @@ namespace BravaRex.XtuApplication.EvritraUtility
     using BravaRex.Common;
     using BravaRex.HardwareAccess;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     internal class EvritraControl : IEvritraControl
     {

@@ -8,7 +8,7 @@ namespace BravaRex.XtuApplication.EvritraUtility
 
     using BravaRex.Common;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     [SuppressMessage(
         "Microsoft.Design", 

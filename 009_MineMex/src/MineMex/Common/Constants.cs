@@ -22,6 +22,10 @@ namespace MineMex.Common
         public static string TuningControlUndefinedDisplayValue { get { return "Multiple"; } }
         public static uint TuningControlUnlimitedValue { get { return uint.MaxValue - 1; } }
         public static uint TuningControlDisabledValue { get { return uint.MaxValue - 2; } }
+        /// <summary>
+        /// The processor platform id (IA32_PLATFORM_ID bits 52:50) of a Kaby Lake G part.
+        /// </summary>
+        public static ulong KblPlatFormIdG { get { return 1; } }
 
         public enum BclkDomain
         {
