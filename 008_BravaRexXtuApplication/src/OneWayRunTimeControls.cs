@@ -16,7 +16,7 @@ namespace BravaRex.XtuApplication
             // Snapshot taken before the resolvers run, because the resolvers change RebootRequired
             // on the live controls in tuningState. Comparing against it shows which flags they
             // flipped.
-            var tuningStateCopy = tuningState.Select(v => DependencyResolution.CopyComparableTuningControls(v)).ToList();
+            var tuningStateCopy = tuningState.Select(v => CopyComparableTuningControls(v)).ToList();
             this.runtimeStatusResolvers.ForEach(r => r(tuningState));
 
             foreach (ProposableTuningControl ctrl in tuningStateCopy)
