@@ -1,0 +1,39 @@
+namespace XtuTests
+{
+    using System.Linq;
+    using BravaRex.Common;
+    using BravaRex.XtuApplication;
+    using Xunit;
+
+    public class ActivationOrderingTests
+    {
+        private static readonly uint Turbo = ControlIdHelper.CoreMaxTurboRatio[0];
+        private static readonly uint Override = ControlIdHelper.ProcessorCoreVoltageOverride[0];
+
+        [Fact]
+        public void RisingPerformanceIsWrittenAfterTheOthersWithTheVoltageRaisedFirst()
+        {
+            var order = Order(Change(5, 1, 1), Change(86, 1, 2), Change(Override, 1, 2), Change(Turbo, 40, 45));
+
+            Assert.Equal(new uint[] { 0xE0000002, Override, 5, 86, 0xE0000003, Turbo, 0xE0000004 }, order);
+        }
+
+        [Fact]
+        public void FallingPerformanceIsWrittenBeforeTheOthersWithTheVoltageLoweredLast()
+        {
+            var order = Order(Change(5, 1, 1), Change(86, 2, 1), Change(Override, 2, 1), Change(Turbo, 45, 40));
+
+            Assert.Equal(new uint[] { 0xE0000002, Turbo, 0xE0000003, 86, 5, Override, 0xE0000004 }, order);
+        }
+
+        private static uint[] Order(params ProposableTuningControl[] changes)
+        {
+            return new ActivationOrdering().OrderActivation(changes).Select(v => v.ControlId).ToArray();
+        }
+
+        private static ProposableTuningControl Change(uint id, decimal active, decimal proposed)
+        {
+            return new ProposableTuningControl { ControlId = id, Active = active, Proposed = proposed };
+        }
+    }
+}
