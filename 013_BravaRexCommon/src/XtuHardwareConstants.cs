@@ -6,7 +6,7 @@ namespace BravaRex.Common
     public static class XtuHardwareConstants
     {
         /// <summary>The delay, in milliseconds, that activation waits between tuning writes.</summary>
-        public const int XtuTuningDelay = 0;
+        public const int XtuTuningDelay = 50;
 
         /// <summary>The value of the energy-efficiency control that disables it.</summary>
         public const uint EnergyEfficiencyDiable = 0;
