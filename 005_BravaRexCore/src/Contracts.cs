@@ -45,7 +45,7 @@ namespace BravaRex.Core
     }
 
     [SuppressMessage("Microsoft.Performance", "CA1815:OverrideEqualsAndOperatorEqualsOnValueTypes", Justification = "Structs are currently not compared")]
-    public struct XtuTuningControl
+    public partial struct XtuTuningControl
     {
         public uint Id { get; set; }
         public decimal DefaultValue { get; set; }
@@ -200,7 +200,7 @@ namespace BravaRex.Core
     /// Service Info Interface
     /// </summary>
     [ServiceContract]
-    public interface IXtuServiceInfo
+    public partial interface IXtuServiceInfo
     {
         [OperationContract]
         string LookupItem(string itemId);
@@ -216,7 +216,7 @@ namespace BravaRex.Core
     /// XTU Tuning Interface
     /// </summary>
     [ServiceContract]
-    public interface IXtuTuning
+    public partial interface IXtuTuning
     {
         [OperationContract]
         void Restart();

@@ -7,20 +7,10 @@ namespace BravaRex.Core;
 /// <summary>
 /// WCF contract for service status, feature issues and reboot options.
 /// </summary>
-[ServiceContract]
-public interface IXtuServiceInfo
+public partial interface IXtuServiceInfo
 {
 	[OperationContract]
 	void CheckForIsoSupportWithRegistryKey();
-
-	[OperationContract]
-	string LookupItem(string itemId);
-
-	[OperationContract]
-	bool Connect();
-
-	[OperationContract]
-	bool IsWatchdogRunning();
 
 	[OperationContract]
 	List<string> GenerateFeatureIssueList();

@@ -1,7 +1,9 @@
 using BravaRex.Common;
 using BravaRex.Common.Interfaces;
 using System;
+using System.Configuration;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.Threading;
 
 namespace MineMex.Common
@@ -39,7 +41,9 @@ namespace MineMex.Common
 
             // One factory serves every attempt; a fresh channel is created each time, since a
             // channel that faulted cannot be reused.
-            ChannelFactory<T> factory = new ChannelFactory<T>(binding, connectionUri);
+            ChannelFactory<T> factory = Environment.OSVersion.Platform == PlatformID.Unix
+                ? new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), ToUnixUri(connectionUri))
+                : new ChannelFactory<T>(binding, connectionUri);
             // Runs before any channel is created, so behaviors added here apply to every attempt.
             modifyChannelFactory?.Invoke(factory);
 
@@ -75,5 +79,22 @@ namespace MineMex.Common
             // for it.
             return null;
         }
+
+        /// <summary>
+        /// Named pipes do not connect under Mono, so on Unix the service serves the same endpoint
+        /// names over TCP on this machine, at the port the XtuTcpPort setting names (default 52800).
+        /// </summary>
+        /// <param name="connectionUri">The net.pipe endpoint.</param>
+        /// <returns>The matching net.tcp endpoint.</returns>
+        internal static string ToUnixUri(string connectionUri)
+        {
+            string port = ConfigurationManager.AppSettings["XtuTcpPort"] ?? DefaultTcpPort;
+            return connectionUri.Replace("net.pipe://localhost/", "net.tcp://localhost:" + port + "/");
+        }
+
+        /// <summary>
+        /// The TCP port used when no XtuTcpPort setting is given.
+        /// </summary>
+        internal const string DefaultTcpPort = "52800";
     }
 }

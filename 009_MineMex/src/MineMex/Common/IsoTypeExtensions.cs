@@ -19,6 +19,7 @@ namespace MineMex.Common
             switch (type)
             {
                 case IsoType.Manual:
+                case IsoType.Linear:
                     return "IsIsoSupported";
                 case IsoType.Extreme:
                     return "IsIsoSupportedExtreme";

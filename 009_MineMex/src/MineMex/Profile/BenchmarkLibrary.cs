@@ -15,6 +15,7 @@ namespace MineMex.Profile
     using System.Threading;
     using System.Xml;
     using MineMex.Common;
+    using FileSystemCommon = BravaRex.Common.FileSystemCommon;
     using MineMex.ProcessLauncher;
     using MineMex.ServiceInfo;
     using Microsoft.Win32;

@@ -5,6 +5,7 @@ namespace MineMex.Profile
     using System.Linq;
     using System.Reflection;
     using MineMex.Common;
+    using FileSystemCommon = BravaRex.Common.FileSystemCommon;
 
     /// <summary>
     /// A helper class to help create a benchmark tool to help run the tool and test

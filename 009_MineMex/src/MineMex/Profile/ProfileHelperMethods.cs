@@ -1,5 +1,4 @@
 using MineMex.Common.Database;
-using MineMex.PlatformMonitoring;
 using MineMex.ServiceInfo;
 using MineMex.Tuning;
 using BravaRex.Common;

@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Linq;
 using System.ServiceModel;
 using System.ServiceProcess;
+using Log = MineMex.Common.Log;
 
 namespace MineMex.ServiceInfo
 {

@@ -23,6 +23,7 @@ namespace MineMex.StressTesting
         /// </summary>
         private uint numLogicalCores = 0;
 
+        static TestLinPac() => IoC.RegisterSingleton<IProcessLaunchLibrary, ProcessLaunchLibrary>();
         public TestLinPac() : this(IoC.Resolve<IProcessLaunchLibrary>()) { }
         public TestLinPac(IProcessLaunchLibrary processLauncher) : this(processLauncher, null) { }
         public TestLinPac(IProcessLaunchLibrary processLauncher, string linpackPath)
