@@ -123,9 +123,9 @@ namespace XtuCLI
         {
             switch (failure)
             {
-                // Only BenchMarkingTerminatedDueToError shows "Error". Every other failure resets
+                // Only BenchmarkFailed shows "Error". Every other failure resets
                 // the fields to the initial "--".
-                case BenchMarkFailure.UnabletoStartBenchmark:
+                case BenchMarkFailure.BenchmarkCanceledByUser:
                     this.Dispatcher.BeginInvoke((System.Threading.ThreadStart)delegate
                     {
                         this.benchmarkingScore.Text = "--";
@@ -134,7 +134,7 @@ namespace XtuCLI
                         this.HwbotControl.IsEnabled = false;
                     });
                     break;
-                case BenchMarkFailure.BenchMarkingTerminatedDueToError:
+                case BenchMarkFailure.BenchmarkFailed:
                     this.Dispatcher.BeginInvoke((System.Threading.ThreadStart)delegate
                     {
                         this.benchmarkingScore.Text = "Error";
@@ -233,31 +233,31 @@ namespace XtuCLI
         {
             string message = "";
             string title = "";
-            // Every status except UploadSucceeded shares the same message and differs only in the
+            // Every status except HWBOT_UPLOAD_SUCCESSFUL shares the same message and differs only in the
             // title.
             switch (statuscode)
             {
-                case HwbotProfileUploadStatus.UploadSucceeded:
+                case HwbotProfileUploadStatus.HWBOT_UPLOAD_SUCCESSFUL:
                     message = "The profile has been uploaded to HWBOT.Please check your open browser to view this submission.";
                     title = "Upload Succeeded";
                     break;
-                case HwbotProfileUploadStatus.InvalidProfile:
+                case HwbotProfileUploadStatus.HWBOT_UPLOAD_INVALID_PROFILE:
                     message = "Upload the profile to HWBOT has been failed. Please check your network or browser setting.";
                     title = "Invalid Profile";
                     break;
-                case HwbotProfileUploadStatus.InvalidUrl:
+                case HwbotProfileUploadStatus.HWBOT_UPLOAD_INVALID_URL:
                     message = "Upload the profile to HWBOT has been failed. Please check your network or browser setting.";
                     title = "Invalid URL";
                     break;
-                case HwbotProfileUploadStatus.HwbotUploadNoDefaultBrowser:
+                case HwbotProfileUploadStatus.HWBOT_UPLOAD_NO_DEFAULT_BROWSER:
                     message = "Upload the profile to HWBOT has been failed. Please check your network or browser setting.";
                     title = "HWBOT Upload NO Default Browser";
                     break;
-                case HwbotProfileUploadStatus.UploadException:
+                case HwbotProfileUploadStatus.HWBOT_UPLOAD_EXCEPTION:
                     message = "Upload the profile to HWBOT has been failed. Please check your network or browser setting.";
                     title = "Upload Exception";
                     break;
-                case HwbotProfileUploadStatus.UploadFailed:
+                case HwbotProfileUploadStatus.HWBOT_UPLOAD_FAILED:
                     message = "Upload the profile to HWBOT has been failed. Please check your network or browser setting.";
                     title = "Upload Failed";
                     break;
