@@ -24,6 +24,9 @@ namespace XtuTests
 
                 Assert.Throws<SecurityException>(() => new ProcessLibrary().ValidateAndLaunchProcess(program, string.Empty));
                 Assert.False(File.Exists(program + ".ran"));
+
+                // a server that cannot be reached never matches the pinned certificate
+                Assert.False(new MineMex.SoftwareTrustVerification.SoftwareTrustVerification().IsTrustedCertificate(new System.Uri("https://localhost:1/"), "pinned"));
             }
             finally
             {
