@@ -3,7 +3,6 @@ using BravaRex.Common.Interfaces;
 using System;
 using System.Configuration;
 using System.ServiceModel;
-using System.ServiceModel.Channels;
 using System.Threading;
 
 namespace MineMex.Common
