@@ -5,6 +5,7 @@ using PlatformDetection;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 
 namespace BravaRex.XtuApplication
@@ -90,6 +91,14 @@ namespace BravaRex.XtuApplication
 
             cpuInfo["NumPhysicalCpuCores"] = platInfo.NumPhysicalCpuCores.ToString();
             cpuInfo["NumLogicalCpuCores"] = platInfo.NumLogicalCpuCores.ToString();
+
+            // The SDK reads the performance-core count and the cores under these names; every
+            // physical core here is a performance core.
+            cpuInfo["NumPhysicalCpuPCores"] = cpuInfo["NumPhysicalCpuCores"];
+            cpuInfo["SerializedPlatformCores"] = XmlSerializationHelper.SerializeObject(
+                Enumerable.Range(0, (int)platInfo.NumPhysicalCpuCores).Select(i => new CoreInformation { Index = i }).ToList());
+            cpuInfo["ProcessorModel"] = platInfo.ProcessorModel.ToString();
+            cpuInfo["IsClient"] = (!platInfo.ProcessorConstants.IsServer).ToString();
             cpuInfo["ProcessorFamily"] = platInfo.ProcessorFamily.ToString();
             cpuInfo["TurboOverclockable"] = platInfo.IsUnlockedPart.ToString();
             cpuInfo["MicrocodeUpdate"] = platInfo.MicrocodeUpdate.ToString();
@@ -316,6 +325,9 @@ namespace BravaRex.XtuApplication
                 info["ServiceVersion"] = BravaRex.Common.VersionInformation.Version;
                 info["ClientVersion"] = BravaRex.Common.VersionInformation.Version;
                 info["ServiceInterfaceLevel"] = SERVICEINTERFACELEVEL;
+
+                // The SDK's Initialize refuses any other value; the service runs here, so no flag is set.
+                info["SystemCompatibilityFlags"] = ((ulong)SystemCompatibility.Ok).ToString();
             }
         }
         
