@@ -10,5 +10,23 @@ namespace BravaRex.HardwareServices
         /// </summary>
         /// <returns>sampling period data</returns>
         uint GetSamplingPeriod();
+
+        /// <summary>
+        /// Gets the serialized temperature sensor data.
+        /// </summary>
+        /// <returns>The monitor data buffer.</returns>
+        byte[] GetTemperatureSensorData();
+
+        /// <summary>
+        /// Gets the serialized voltage sensor data.
+        /// </summary>
+        /// <returns>The monitor data buffer.</returns>
+        byte[] GetVoltageSensorData();
+
+        /// <summary>
+        /// Gets the serialized fan sensor data.
+        /// </summary>
+        /// <returns>The monitor data buffer.</returns>
+        byte[] GetFanSensorData();
     }
 }

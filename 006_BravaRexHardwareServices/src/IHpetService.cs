@@ -8,9 +8,9 @@ namespace BravaRex.HardwareServices
     /// </summary>
     public enum HpetOffset : uint
     {        
-        HpetGeneral = 0x00,
-        HpetConfig = 0x01,
-        HpetCounter = 0x02
+        GeneralCapabilities = 0x00,
+        GeneralConfiguration = 0x01,
+        MainCounterValue = 0x02
     };
 
 

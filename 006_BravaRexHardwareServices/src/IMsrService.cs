@@ -18,18 +18,8 @@ namespace BravaRex.HardwareServices
         /// Read configuration data for specified MSR.
         /// </summary>
         /// <param name="address">The MSR address.</param>
-        /// <param name="isValid">Returns final validation state of MSR.</param>
         /// <returns>MSR data.</returns>
-        ulong ReadRawMsr(ulong address, out bool isValid);
-
-        /// <summary>
-        /// Validates if the specified MSR address is supported.  This does not inidcate there is something at the address to read.
-        /// Use ReadRawMsr to see if there is something at that address by examining the isValid output.  Only call this method
-        /// if the address can possibly represent something on the platform.
-        /// </summary>
-        /// <param name="address">The MSR address.</param>
-        /// <returns><code>true</code> if the address is valid, otherwise <code>false</code>.</returns>
-        bool IsMsrAddressValid(ulong address);
+        ulong ReadRawMsr(ulong address);
 
         /// <summary>
         /// Get a Processor Information (CPUID).

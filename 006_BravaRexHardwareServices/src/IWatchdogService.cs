@@ -74,5 +74,15 @@ namespace BravaRex.HardwareServices
         /// Stop the watchdog.
         /// </summary>
         void Stop();
+
+        /// <summary>
+        /// Locks the watchdog timer until next reset.
+        /// </summary>
+        void Lock();
+
+        /// <summary>
+        /// Unlocks the watchdog timer.
+        /// </summary>
+        void Unlock();
     }
 }

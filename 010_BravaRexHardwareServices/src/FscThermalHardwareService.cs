@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BravaRex.Common;
 using BravaRex.HardwareServices.ThermalInterfacing;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BravaRex.HardwareServices
 {
@@ -298,7 +298,7 @@ namespace BravaRex.HardwareServices
                     }
 
                     // Disregard monitoring ids that are already mapped
-                    if (sensorData.Contains(v => v.MonitorId == monitorId))
+                    if (sensorData.Any(v => v.MonitorId == monitorId))
                     {
                         Log.LogWarning("- Sensor type {0}, index {1}, ID {2} ignored. Duplicate ID found.", sensorType, sensorIndex,
                             MonitorIdHelper.MonitorIdToString(monitorId));

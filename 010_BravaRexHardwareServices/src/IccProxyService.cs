@@ -96,7 +96,7 @@ namespace BravaRex.HardwareServices
             _ICC_CLOCK_RANGES clockRanges = new _ICC_CLOCK_RANGES();
             // Starts as a failure so that a null proxy with no native call reaching OK still ends
             // in the exception at the bottom.
-            _ICC_LIB_STATUS result = _ICC_LIB_STATUS.ICC_LIB_SERVICE_NOT_AVAILABLE;
+            _ICC_LIB_STATUS result = _ICC_LIB_STATUS.ICC_LIB_STATUS_MEI_CONNECTION_FAILED;
 
             var frequencies = new List<ulong>();
             if (clockManipulations != null)
@@ -110,7 +110,7 @@ namespace BravaRex.HardwareServices
                 // ICCLib_v2 is tried only when v1 reports unsupported hardware; any other v1
                 // failure is final.
                 IccLibGetCurrentClockSettingsEx_ICCLib_v1(clockId, ref clockSettingsEx, ref result);
-                if (result == _ICC_LIB_STATUS.ICC_LIB_UNSUPPORTED_HARDWARE)
+                if (result == _ICC_LIB_STATUS.ICC_LIB_STATUS_UNSUPPORTED_HW)
                 {
                     Log.LogInformation("Unsupported hardware : Calling IccLibGetCurrentClockSettingsEx from ICCLib_v2.dll");
                     IccLibGetCurrentClockSettingsEx_ICCLib_v2(clockId, ref clockSettingsEx, ref result);
@@ -126,7 +126,7 @@ namespace BravaRex.HardwareServices
 
             // Any status other than OK, from either the proxy or the native path, ends in the
             // InvalidOperationException below.
-            if (result == _ICC_LIB_STATUS.ICC_LIB_OK)
+            if (result == _ICC_LIB_STATUS.ICC_LIB_STATUS_SUCCESS)
             {
                 //First check if max = min.If so we don't allow runtime adjustment.
                 if (clockRanges.FrequencyMax == clockRanges.FrequencyMin)
@@ -163,7 +163,7 @@ namespace BravaRex.HardwareServices
                     // uses to skip the first value.
                     frequencies.Add(clockRanges.FrequencyMin); // We always use FrequencyMin for 100MHz.
                     //Iterate finding all frequencies between min and max.
-                    while (result == _ICC_LIB_STATUS.ICC_LIB_OK && nextFrequency <= clockRanges.FrequencyMax)
+                    while (result == _ICC_LIB_STATUS.ICC_LIB_STATUS_SUCCESS && nextFrequency <= clockRanges.FrequencyMax)
                     {
                         //Starting the loop with the first next frequency other than the min
                         //Because we add the min in advance.
@@ -224,22 +224,22 @@ namespace BravaRex.HardwareServices
                 _ICC_LIB_STATUS result = clockManipulations.IccLibGetCurrentClockSettings((byte)clockId, out clockSettings);
                 Log_icc_status(result, "ClockManipulations[METADATA].IccLibGetCurrentClockSettings");
 
-                if (result == _ICC_LIB_STATUS.ICC_LIB_OK)
+                if (result == _ICC_LIB_STATUS.ICC_LIB_STATUS_SUCCESS)
                 {
                     return clockSettings.Frequency;
                 }
-                else if (result == _ICC_LIB_STATUS.ICC_LIB_UNSUPPORTED_FEATURE)
+                else if (result == _ICC_LIB_STATUS.ICC_LIB_STATUS_DATA_NOT_AVAILABLE)
                 {
                     _ICC_CLOCK_SETTINGSEx clockSettingsEx = new _ICC_CLOCK_SETTINGSEx();
                     result = clockManipulations.IccLibGetCurrentClockSettingsEx((byte)clockId, out clockSettingsEx);
                     Log_icc_status(result, "ClockManipulations[METADATA].IccLibGetCurrentClockSettingsEx");
-                    if (result == _ICC_LIB_STATUS.ICC_LIB_OK)
+                    if (result == _ICC_LIB_STATUS.ICC_LIB_STATUS_SUCCESS)
                     {
                         return clockSettingsEx.Frequency;
                     }
                 }
 
-                if (result != _ICC_LIB_STATUS.ICC_LIB_OK)
+                if (result != _ICC_LIB_STATUS.ICC_LIB_STATUS_SUCCESS)
                 {
                     throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, "Failed ClockManipulations[METADATA].IccLibGetCurrentClockSettings: {0}", result));
                 }
@@ -247,15 +247,15 @@ namespace BravaRex.HardwareServices
             else
             {
                 _ICC_CLOCK_SETTINGSEx clockSettingsEx = new _ICC_CLOCK_SETTINGSEx();
-                _ICC_LIB_STATUS result = _ICC_LIB_STATUS.ICC_LIB_SERVICE_NOT_AVAILABLE;
+                _ICC_LIB_STATUS result = _ICC_LIB_STATUS.ICC_LIB_STATUS_MEI_CONNECTION_FAILED;
                 IccLibGetCurrentClockSettingsEx_ICCLib_v1(clockId, ref clockSettingsEx, ref result);
                 Log_icc_status(result, "IccLibGetCurrentClockSettingsEx_ICCLib_v1");
-                if (result == _ICC_LIB_STATUS.ICC_LIB_UNSUPPORTED_HARDWARE)
+                if (result == _ICC_LIB_STATUS.ICC_LIB_STATUS_UNSUPPORTED_HW)
                 {
                     IccLibGetCurrentClockSettingsEx_ICCLib_v2(clockId, ref clockSettingsEx, ref result);
                     Log_icc_status(result, "IccLibGetCurrentClockSettingsEx_ICCLib_v2");
                 }
-                if (result == _ICC_LIB_STATUS.ICC_LIB_OK)
+                if (result == _ICC_LIB_STATUS.ICC_LIB_STATUS_SUCCESS)
                 {
                     return clockSettingsEx.Frequency;
                 }
@@ -277,7 +277,7 @@ namespace BravaRex.HardwareServices
             _ICC_CLOCK_SETTINGS clockSettings = new _ICC_CLOCK_SETTINGS();
             // Starts as unsupported so that, if the proxy call throws, control falls into the
             // extended branch below.
-            _ICC_LIB_STATUS result = _ICC_LIB_STATUS.ICC_LIB_UNSUPPORTED_FEATURE;
+            _ICC_LIB_STATUS result = _ICC_LIB_STATUS.ICC_LIB_STATUS_DATA_NOT_AVAILABLE;
 
             try
             {
@@ -294,7 +294,7 @@ namespace BravaRex.HardwareServices
             }
 
 
-            if (result == _ICC_LIB_STATUS.ICC_LIB_OK)
+            if (result == _ICC_LIB_STATUS.ICC_LIB_STATUS_SUCCESS)
             {
 
                 // Requires the platform list to be filled by GetClockFrequencies first; an empty
@@ -318,7 +318,7 @@ namespace BravaRex.HardwareServices
                     throw;
                 }
             }
-            else if (result == _ICC_LIB_STATUS.ICC_LIB_UNSUPPORTED_FEATURE)
+            else if (result == _ICC_LIB_STATUS.ICC_LIB_STATUS_DATA_NOT_AVAILABLE)
             {
 
 
@@ -336,14 +336,14 @@ namespace BravaRex.HardwareServices
                 {
                     IccLibGetCurrentClockSettingsEx_ICCLib_v1(clockId, ref clockSettingsEx, ref result);
                     Log_icc_status(result, "IccLibGetCurrentClockSettingsEx_ICCLib_v1");
-                    if (result == _ICC_LIB_STATUS.ICC_LIB_UNSUPPORTED_HARDWARE)
+                    if (result == _ICC_LIB_STATUS.ICC_LIB_STATUS_UNSUPPORTED_HW)
                     {
                         IccLibGetCurrentClockSettingsEx_ICCLib_v2(clockId, ref clockSettingsEx, ref result);
                         Log_icc_status(result, "IccLibGetCurrentClockSettingsEx_ICCLib_v2");
                     }
                 }
 
-                if (result == _ICC_LIB_STATUS.ICC_LIB_OK)
+                if (result == _ICC_LIB_STATUS.ICC_LIB_STATUS_SUCCESS)
                 {
                     // This is a HACK for now.  Just OR the flag that we newly need to set the user freq.
                     // In the future, we really shouldn't have to worry about setting things like SSC,
@@ -370,7 +370,7 @@ namespace BravaRex.HardwareServices
                         {
                             IccLibSetCurrentClockSettingsEx_ICCLib_v1(clockId, ref clockSettingsEx, ref result);
                             Log_icc_status(result, "IccLibSetCurrentClockSettingsEx_ICCLib_v1");
-                            if (result == _ICC_LIB_STATUS.ICC_LIB_UNSUPPORTED_HARDWARE)
+                            if (result == _ICC_LIB_STATUS.ICC_LIB_STATUS_UNSUPPORTED_HW)
                             {
                                 IccLibSetCurrentClockSettingsEx_ICCLib_v2(clockId, ref clockSettingsEx, ref result);
                                 Log_icc_status(result, "IccLibSetCurrentClockSettingsEx_ICCLib_v2");
@@ -389,7 +389,7 @@ namespace BravaRex.HardwareServices
             }
             // Covers both a failed write and a first read that failed with a status other than
             // unsupported.
-            if (result != _ICC_LIB_STATUS.ICC_LIB_OK)
+            if (result != _ICC_LIB_STATUS.ICC_LIB_STATUS_SUCCESS)
             {
                 throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, "Failed at SetRuntimeClockSetting: {0}", result));
             }

@@ -21,9 +21,9 @@ namespace BravaRex.HardwareServices
         /// <returns>value read from the BAR</returns>
         public uint ReadMchBarOffset(MchBarOffset offset, uint dataWidthInBytes)
         {
-            // The temperature target offset reads as 255 and every other offset reads as 0,
+            // The graphics TCC (temperature target) offset reads as 255 and every other offset reads as 0,
             // whatever width is asked for.
-            return offset == MchBarOffset.TemperatureTargetMchbarAddress ? (uint)Byte.MaxValue : (uint)0x0;
+            return offset == MchBarOffset.GraphicsTccOffset ? (uint)Byte.MaxValue : (uint)0x0;
         }
 
         /// <summary>

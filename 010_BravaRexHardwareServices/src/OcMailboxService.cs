@@ -217,7 +217,7 @@ namespace BravaRex.HardwareServices
             string logValue = isReadOnly ? string.Format("0x{0:X}", data) : "N/A";
 
             // Workaround for AVXYRATIO
-            if (!isReadOnly && command == (byte)OverclockingCommand.WriteRatioOffset)
+            if (!isReadOnly && command == (byte)MailboxCommand.WriteRatioOffset)
             {
                 ulong avxValue = data;
                 data = AvxControlWriteMask & avxValue;
@@ -237,7 +237,7 @@ namespace BravaRex.HardwareServices
                 response = this.MailboxCommandHelper(writeControl, isMultiCore, affinity);
                 Log.LogInformation("{0} OC mailbox command returned data 0x{1:X}, completion code 0x{2:X}", readOrWrite, response.Data, response.CompletionCode);
 
-                if (!isReadOnly && command == (byte)OverclockingCommand.WriteRuntimeCommands)
+                if (!isReadOnly && command == (byte)MailboxCommand.WriteRuntimeCommands)
                 {
                     // The graphics driver is told only for runtime writes with param1 1 or 3, and
                     // only after the mailbox write returns, whatever the completion code.
@@ -273,9 +273,9 @@ namespace BravaRex.HardwareServices
             MailboxResponse response;
             lock (this)
             {
-                // The response starts as CommandError so that any failure below leaves a nonzero
+                // The response starts as MailboxFailure so that any failure below leaves a nonzero
                 // completion code.
-                response = new MailboxResponse { Data = 0, CompletionCode = ((byte)MailboxCompletionCode.CommandError) };
+                response = new MailboxResponse { Data = 0, CompletionCode = ((byte)MailboxCompletionCode.MailboxFailure) };
                 try
                 {
                     Log.LogInformation("Waiting for ready bit");

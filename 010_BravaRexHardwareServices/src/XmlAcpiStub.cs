@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using BravaRex.Common;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BravaRex.HardwareServices
 {

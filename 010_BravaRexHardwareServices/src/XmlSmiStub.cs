@@ -5,7 +5,7 @@ using System.Linq;
 using System.Security.AccessControl;
 using System.Xml.Linq;
 using BravaRex.Common;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BravaRex.HardwareServices
 {

@@ -68,6 +68,22 @@ namespace BravaRex.HardwareServices.SystemSimulator
             }
         }
 
+        public bool IsXtuSupported { get { return platformDetectItems[0].IsXtuSupported; } }
+
+        public PlatformType TypeOfPlatform { get { return platformDetectItems[0].TypeOfPlatform; } }
+
+        public PlatformName Platform { get { return platformDetectItems[0].Platform; } }
+
+        public ProcessorName Processor { get { return platformDetectItems[0].Processor; } }
+
+        public string MemoryInfoString { get { return platformDetectItems[0].MemoryInfoString; } }
+
+        public string PlatformInfoString { get { return platformDetectItems[0].PlatformInfoString; } }
+
+        public string MotherboardInfoString { get { return platformDetectItems[0].MotherboardInfoString; } }
+
+        public string CpuInfoString { get { return platformDetectItems[0].CpuInfoString; } }
+
         public uint StartControlCode { get; set; }        
 
 
