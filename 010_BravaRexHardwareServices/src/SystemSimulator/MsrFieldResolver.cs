@@ -15,7 +15,7 @@ namespace BravaRex.HardwareServices.SystemSimulator
             new MsrFieldInfo { Id = MsrFieldId.NehalemTdcEnable, Address = 0x1AC, Offset = 31, Length = 1 },
             new MsrFieldInfo { Id = MsrFieldId.MISC_PWR_MGMT_18_20, Address = 0x1AA, Offset = 18, Length = 3 },
             new MsrFieldInfo { Id = MsrFieldId.CoreIaTdpLock, Address = 0x610, Offset = 63, Length = 1 },
-            new MsrFieldInfo { Id = MsrFieldId.CoreGfxTdpLock, Address = 0x638, Offset = 31, Length = 1 },
+            new MsrFieldInfo { Id = MsrFieldId.CoreGfxTdpLock, Address = 0x640, Offset = 31, Length = 1 },
             new MsrFieldInfo { Id = MsrFieldId.PlatformPowerLimit1, Address = 0x65C, Offset = 0, Length = 15 },
         };
 
