@@ -10,16 +10,24 @@ namespace BravaRex.Common
     public static class FileSystemCommon
     {
         /// <summary>
-        /// Gets the folder of the service's data files, creating it when it is missing.
+        /// Gets the directory for the service's data files (common application data on Windows,
+        /// the user's local application data elsewhere, where the common one is not writable).
         /// </summary>
         public static string XtuDataDirectory
         {
             get
             {
-                string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ExtremeTuningUtility");
-                Directory.CreateDirectory(path);
-                return path;
+                var root = Environment.GetFolderPath(Environment.OSVersion.Platform == PlatformID.Unix ? Environment.SpecialFolder.LocalApplicationData : Environment.SpecialFolder.CommonApplicationData);
+                return Directory.CreateDirectory(Path.Combine(root, "BravaRex")).FullName;
             }
+        }
+
+        /// <summary>
+        /// Gets the directory for the service's log data.
+        /// </summary>
+        public static string XtuLogDataDirectory
+        {
+            get { return Directory.CreateDirectory(Path.Combine(XtuDataDirectory, "Logs")).FullName; }
         }
 
         /// <summary>

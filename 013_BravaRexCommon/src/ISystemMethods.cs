@@ -1,12 +1,12 @@
 namespace BravaRex.Common
 {
     /// <summary>
-    /// Operating system actions the service takes.
+    /// Operating-system actions the service asks for.
     /// </summary>
     public interface ISystemMethods
     {
         /// <summary>
-        /// Reboots the system.
+        /// Restarts the machine.
         /// </summary>
         void Reboot();
     }

@@ -3,9 +3,10 @@ namespace BravaRex.Common
     using System;
 
     /// <summary>
-    /// Marks a method of an initialization fixture that the service runs at start-up.
+    /// Marks the static method of an initialization fixture that the start-up runner calls, its
+    /// parameters bound by name from the configuration parameters.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Method)]
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
     public sealed class InitializationMethodAttribute : Attribute
     {
     }

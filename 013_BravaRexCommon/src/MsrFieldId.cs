@@ -1,26 +1,27 @@
 namespace BravaRex.Common
 {
     /// <summary>
-    /// Identifies a field of a model-specific register.
+    /// Named bit fields of model-specific registers; <c>MsrFieldInfo</c> gives each its register
+    /// address, bit offset and length.
     /// </summary>
     public enum MsrFieldId
     {
-        /// <summary>The turbo-related bits 18 to 20 of MISC_PWR_MGMT.</summary>
-        MISC_PWR_MGMT_18_20,
-
-        /// <summary>The Nehalem TDC limit enable.</summary>
-        NehalemTdcEnable,
-
-        /// <summary>The Nehalem TDP limit enable.</summary>
+        /// <summary>Turbo power/current limit: TDP override enable (bit 15).</summary>
         NehalemTdpEnable,
 
-        /// <summary>The IA core TDP lock.</summary>
+        /// <summary>Turbo power/current limit: TDC override enable (bit 31).</summary>
+        NehalemTdcEnable,
+
+        /// <summary>Package power limit lock (bit 63).</summary>
         CoreIaTdpLock,
 
-        /// <summary>The graphics core TDP lock.</summary>
+        /// <summary>Graphics power limit lock (bit 31).</summary>
         CoreGfxTdpLock,
 
-        /// <summary>The platform power limit 1.</summary>
+        /// <summary>Platform power limit 1 (bits 14:0).</summary>
         PlatformPowerLimit1,
+
+        /// <summary>Miscellaneous power management, bits 20:18.</summary>
+        MISC_PWR_MGMT_18_20,
     }
 }
