@@ -26,7 +26,7 @@ namespace SdkExample
             }
 
             IProcessorInfo processor = serviceInfo.Processor;
-            Console.WriteLine("Processor: {0} ({1} {2})", processor.GetBrandString(), processor.ProcessorFamily(), processor.ProcessorModel());
+            Console.WriteLine("Processor: {0} ({1} {2})", processor.GetBrandString()?.Trim(), processor.ProcessorFamily(), processor.ProcessorModel());
             Console.WriteLine("Cores: {0} physical, {1} logical; unlocked {2}, turbo {3}", processor.GetPhysicalCpuCoreCount(), processor.GetLogicalCpuCoreCount(), processor.IsSystemUnlocked(), processor.IsTurboEnabled());
 
             ProfileHelperMethods profiles = ProfileHelperMethods.Instance;

@@ -441,8 +441,17 @@ namespace MineMex.ServiceInfo
             using (var mgmtClass = new ManagementObjectSearcher(string.Format("SELECT * FROM {0}", wmiClass)))
             {
                 count = 0;
-                var mgmtObjects = mgmtClass.Get();
-                count = mgmtObjects.Count;
+                ManagementObjectCollection mgmtObjects = null;
+                try
+                {
+                    mgmtObjects = mgmtClass.Get();
+                }
+                catch (NotImplementedException)
+                {
+                    // Mono implements no WMI: the class reads as having no instances.
+                }
+
+                count = mgmtObjects?.Count ?? 0;
                 if (count > 0)
                 {
                     return mgmtObjects;
