@@ -62,7 +62,7 @@ namespace XtuTests
             monitoring.Start();
             try
             {
-                for (int i = 0; i < 50 && !monitoring.CurrentValues.ContainsKey(6); i++)
+                for (int i = 0; i < 50 && !monitoring.CurrentValues.ContainsKey(7); i++)
                 {
                     Thread.Sleep(100);
                 }

@@ -9,9 +9,9 @@ namespace BravaRex.HardwareAccess
 
     /// <summary>
     /// Reads the firmware's control table through ACPI once, and hands the SMI service the
-    /// addresses it is reached at. A control whose value count is the discrete flag takes the
-    /// listed discrete values; any other spans its BIOS range, each BIOS step one even step of the
-    /// display range. Display values carry Precision decimal places.
+    /// addresses it is reached at. A control that counts its values (up to the discrete values
+    /// flag) takes the listed discrete values; one that counts none spans its BIOS range, each BIOS
+    /// step one even step of the display range. Display values carry Precision decimal places.
     /// </summary>
     public class AcpiHwInit : IAcpiHwInit
     {
@@ -101,7 +101,7 @@ namespace BravaRex.HardwareAccess
         private static List<AcpiHardwareControlSetting> ReadSupportedValues(IAcpiHardwareService acpiService, AcpiControlInfo control)
         {
             var settings = new List<AcpiHardwareControlSetting>();
-            if (control.ValueCount == AcpiHwConstants.DiscreteValuesFlag)
+            if (control.ValueCount > 0)
             {
                 uint errorCode;
                 byte[] data;

@@ -43,8 +43,9 @@ namespace BravaRex.HardwareAccess
             IoC.RegisterInstance<IHardwareAccessDevice>("MsrTuning", new MsrTuning(msrAccess));
             IoC.RegisterInstance<IHardwareAccessDevice>("OcMailboxTuning", new OcMailboxTuning(mailboxAccess, IoC.Resolve<IOcMailboxService>()));
 
-            IoC.RegisterInstance<IHardwareMonitorAccess>("MsrMonitor", new MsrMonitor(msrAccess, platformInformation));
+            // The reference clock first, so that each pass of monitoring has it before the ratios.
             IoC.RegisterInstance<IHardwareMonitorAccess>("ReferenceClockMonitor", new ReferenceClockMonitor(IoC.Resolve<IIccHardwareService>()));
+            IoC.RegisterInstance<IHardwareMonitorAccess>("MsrMonitor", new MsrMonitor(msrAccess, platformInformation));
         }
     }
 }
