@@ -3,9 +3,9 @@ namespace BravaRex.Common
     using System;
 
     /// <summary>
-    /// Marks a class whose initialization methods the service runs at start-up.
+    /// Marks a class whose initialization methods the start-up runner calls.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Class)]
+    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public sealed class InitializationFixtureAttribute : Attribute
     {
     }
