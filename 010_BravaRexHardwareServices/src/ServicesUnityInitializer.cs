@@ -156,6 +156,7 @@ namespace BravaRex.HardwareServices
             IoC.RegisterInstance(ocmailboxService);
 
             IoC.RegisterSingleton<IGraphicsDriverService, GraphicsDriverService>();
+            IoC.RegisterInstance<IEvritraSmiService>(bios != null ? new EvritraSmiService(bios) : new NullEvritraSmiService());
 
             //Ordinarily, null SMI driver should throw, but we want a stub that returns
             //some default values + can be overridden by schema

@@ -33,12 +33,12 @@ namespace XtuTests
             Assert.Equal(0x000106A5U, msr.ReadCpuInfo(1)[0]);
             Assert.Equal(0U, msr.WriteRawMsr(0x199, 0x15));
             Assert.Equal(0x15UL, msr.ReadRawMsr(0x199));
-            Assert.Equal(0xFFUL, msr.ReadRawMultiCoreMsr(StructSerializer.RawSerialize(new MsrMultiCoreRead { Msr0 = 0x198 })).Affinity);
+            Assert.Equal(0xFFFFUL, msr.ReadRawMultiCoreMsr(StructSerializer.RawSerialize(new MsrMultiCoreRead { Msr0 = 0x198 })).Affinity);
 
             // ACPI control table, discrete values and a realtime read.
             var acpi = IoC.Resolve<IAcpiHardwareService>();
             acpi.GetAvailableControls(out uint error, out byte[] buffer);
-            Assert.Equal(new uint[] { 1, 19, 20 }, AcpiHardwareSerialization.FromGetAvailableControls(buffer).Select(c => c.Id));
+            Assert.Equal(new uint[] { 1, 19, 20, 47, 48 }, AcpiHardwareSerialization.FromGetAvailableControls(buffer).Select(c => c.Id));
             acpi.GetSupportedDiscreteValues(20, out error, out buffer);
             Assert.Equal(new[] { 36, 44, 48 }, AcpiHardwareSerialization.FromGetSupportedDiscreteValues(buffer).Select(v => v.DisplayValue));
             Assert.Equal(13333U, AcpiHardwareSerialization.FromReadBiosSetting(acpi.Read(1, out error)).CurrentValue);
