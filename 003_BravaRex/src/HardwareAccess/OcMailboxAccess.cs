@@ -19,6 +19,11 @@ namespace BravaRex.HardwareAccess
         private const byte CapabilitiesCommand = 0x01;
 
         /// <summary>
+        /// Why the members without a caller are not served.
+        /// </summary>
+        private const string NotServed = "No mailbox field or capability of this kind is defined";
+
+        /// <summary>
         /// The mailbox service.
         /// </summary>
         private readonly IOcMailboxService mailboxService;
@@ -50,22 +55,22 @@ namespace BravaRex.HardwareAccess
 
         public bool VccSupported(MailboxDomain domain)
         {
-            throw new NotSupportedException();
+            throw new NotSupportedException(NotServed);
         }
 
         public bool IccMaxVRSupported(MailboxDomain domain)
         {
-            throw new NotSupportedException();
+            throw new NotSupportedException(NotServed);
         }
 
         public bool IsMailboxValidForThisPlatform(MailboxFieldId fieldId)
         {
-            throw new NotSupportedException();
+            throw new NotSupportedException(NotServed);
         }
 
         public uint ReadWholeMailboxValue(MailboxFieldId fieldId)
         {
-            throw new NotSupportedException();
+            throw new NotSupportedException(NotServed);
         }
 
         public uint ReadCompletionCode(MailboxCommand command, byte param1, byte param2)
@@ -75,7 +80,7 @@ namespace BravaRex.HardwareAccess
 
         public uint ReadMailboxValue(MailboxFieldId fieldId)
         {
-            throw new NotSupportedException();
+            throw new NotSupportedException(NotServed);
         }
 
         /// <summary>
@@ -90,32 +95,32 @@ namespace BravaRex.HardwareAccess
 
         public uint WriteMailboxValue(MailboxFieldId fieldId, uint value)
         {
-            throw new NotSupportedException();
+            throw new NotSupportedException(NotServed);
         }
 
         public uint WriteMultiMailboxValues(IList<MailboxWriteValue> writeValues)
         {
-            throw new NotSupportedException();
+            throw new NotSupportedException(NotServed);
         }
 
         public uint ReadMultiCoreMailboxValue(MailboxFieldId fieldId, ulong affinity)
         {
-            throw new NotSupportedException();
+            throw new NotSupportedException(NotServed);
         }
 
         public uint WriteMultiCoreMailboxValue(MailboxFieldId fieldId, uint value, ulong affinity)
         {
-            throw new NotSupportedException();
+            throw new NotSupportedException(NotServed);
         }
 
         public MailboxFieldInfo GetFieldInfo(MailboxFieldId id)
         {
-            throw new NotSupportedException();
+            throw new NotSupportedException(NotServed);
         }
 
         public bool IsOcMailboxCommandValid(MailboxFieldId fieldId)
         {
-            throw new NotSupportedException();
+            throw new NotSupportedException(NotServed);
         }
 
         /// <summary>
