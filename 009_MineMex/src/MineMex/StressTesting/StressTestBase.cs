@@ -230,9 +230,9 @@ namespace MineMex.StressTesting
                 // block, so it runs on every exit path.
                 SleepCoverage.DelaySleep();
 
-                // The cancelled flag is set from other threads (Cancel and the power handler) and
-                // is checked both here and inside the loop.
-                while (!cancelled)
+                // The cancelled flag is set from other threads (Cancel and the power handler); the
+                // check inside the loop ends the test as Cancelled.
+                while (true)
                 {
                     // Refresh process info
                     if (null != this.currentProcess)
