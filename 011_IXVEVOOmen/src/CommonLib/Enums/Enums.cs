@@ -23,4 +23,34 @@ namespace IXVEVO.Omen.CommonLib.Enums
         OmenUwpApp,
         UninstallLegacyOmen
     }
+
+    /// <summary>
+    /// Kind of an install item; the item's package path holds the category's name.
+    /// </summary>
+    public enum SWCategory
+    {
+        Driver,
+        Software
+    }
+
+    /// <summary>
+    /// Install state of the firmware, of one item, or of the whole install.
+    /// </summary>
+    public enum SWInstallStage
+    {
+        False,
+        Installing,
+        Success,
+        Fail
+    }
+
+    /// <summary>
+    /// Stage of the installer's main flow that a screen asks for next.
+    /// </summary>
+    public enum InstallerStage
+    {
+        RunFlash,
+        RunSingleApp,
+        Fail
+    }
 }
