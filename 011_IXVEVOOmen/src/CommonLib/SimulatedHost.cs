@@ -23,21 +23,11 @@ namespace IXVEVO.Omen.CommonLib
             get { lock (requests) { return requests.ToArray(); } }
         }
 
-        /// <summary>
-        /// Gets the number of restarts requested.
-        /// </summary>
-        public int RebootRequests { get; private set; }
-
         public int Run(string fileName, string arguments)
         {
             lock (requests)
             {
                 requests.Add(fileName + " " + arguments);
-                if (Path.GetFileNameWithoutExtension(fileName) == "shutdown" && arguments.StartsWith("/r"))
-                {
-                    RebootRequests++;
-                }
-
                 if (Path.GetFileNameWithoutExtension(fileName) != "schtasks")
                 {
                     return 0;

@@ -19,7 +19,7 @@ namespace IXVEVO.Omen.CommonLib
         /// Stands in for the Windows host where there is none: it records each program request and
         /// runs nothing. Null on Windows, where the programs really run.
         /// </summary>
-        public static SimulatedHost Host { get; } = Environment.OSVersion.Platform == PlatformID.Win32NT ? null : new SimulatedHost();
+        public static SimulatedHost Host { get; set; } = Environment.OSVersion.Platform == PlatformID.Win32NT ? null : new SimulatedHost();
 
         /// <summary>
         /// Runs a program hidden, waits for it and returns its exit code.
