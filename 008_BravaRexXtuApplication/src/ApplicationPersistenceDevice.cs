@@ -290,17 +290,18 @@ namespace BravaRex.XtuApplication
                     // loads as no settings.
                     using (Stream fileStream = File.Open(settingsDatabase, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
                     {
-                        DirectoryInfo dInfo = new DirectoryInfo(settingsDatabase);
-                        DirectorySecurity dSecurity = dInfo.GetAccessControl();
-                        // The rule is added to the in-memory security object only; without
-                        // SetAccessControl nothing is applied to the file.
-                        dSecurity.AddAccessRule(new FileSystemAccessRule("everyone", FileSystemRights.Read, InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
-
                         BinaryFormatter binaryFormatter = new BinaryFormatter();
                         // Writes the platform list, boot list and hardware key as one object;
                         // LoadPlatformSettings reads the same shape back.
                         binaryFormatter.Serialize(fileStream, informationSource);
                     }
+
+                    // The settings are written before everyone is given read access, so a host
+                    // without access control (Mono) still keeps them; there only this step fails.
+                    DirectoryInfo dInfo = new DirectoryInfo(settingsDatabase);
+                    DirectorySecurity dSecurity = dInfo.GetAccessControl();
+                    dSecurity.AddAccessRule(new FileSystemAccessRule("everyone", FileSystemRights.Read, InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
+                    dInfo.SetAccessControl(dSecurity);
                 }
                 catch (Exception e)
                 {
