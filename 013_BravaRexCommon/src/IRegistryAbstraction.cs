@@ -1,17 +1,23 @@
 namespace BravaRex.Common
 {
     /// <summary>
-    /// The service's switches kept in the registry.
+    /// The service's switches read from the registry.
     /// </summary>
     public interface IRegistryAbstraction
     {
-        /// <summary>Gets a value indicating whether the OC utility runs in debug mode.</summary>
-        bool EvritraOcDebug { get; }
-
-        /// <summary>Gets a value indicating whether the OC button runs in debug mode.</summary>
+        /// <summary>
+        /// Gets a value indicating whether the OC button logs its debugging detail.
+        /// </summary>
         bool EvritraOcButtonDebug { get; }
 
-        /// <summary>Gets a value indicating whether the profile signature check is switched off.</summary>
+        /// <summary>
+        /// Gets a value indicating whether the OC utility control logs its debugging detail.
+        /// </summary>
+        bool EvritraOcDebug { get; }
+
+        /// <summary>
+        /// Gets a value indicating whether the OC utility profile check is skipped.
+        /// </summary>
         bool DisableEvritraProfileCheck { get; }
     }
 }
