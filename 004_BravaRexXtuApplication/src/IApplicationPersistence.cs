@@ -10,5 +10,11 @@ namespace BravaRex.XtuApplication
         /// Opens the settings file and restores the saved settings.
         /// </summary>
         void Initialize();
+
+        /// <summary>
+        /// Gets or sets a value indicating whether the saved settings are restored; at start it is
+        /// whether a watchdog is present.
+        /// </summary>
+        bool RestoreEnabled { get; set; }
     }
 }

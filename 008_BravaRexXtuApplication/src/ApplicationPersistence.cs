@@ -81,6 +81,15 @@ namespace BravaRex.XtuApplication
             }
         }
 
+        /// <summary>
+        /// Whether persisted settings are restored; Initialize sets it from the watchdog's presence.
+        /// </summary>
+        public bool RestoreEnabled
+        {
+            get { return this.enableRestore; }
+            set { this.enableRestore = value; }
+        }
+
         [InjectionMethod]
         public void Initialize()
         {

@@ -16,5 +16,15 @@ namespace BravaRex.XtuApplication
             * currently active value.
             */
         IEnumerable<OneWayRuntimeItem> UpdateRuntimeStatus(IEnumerable<ProposableTuningControl> tuningState);
+
+        /*
+         * Tells whether the run-time resolver that a reboot option names is applied.
+         */
+        bool GetRebootOption(XtuRebootOption rebootOption);
+
+        /*
+         * Applies or stops applying the run-time resolver that a reboot option names.
+         */
+        void SetRebootOption(XtuRebootOption rebootOption, bool enabled);
     }
 }

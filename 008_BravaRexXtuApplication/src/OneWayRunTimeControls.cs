@@ -93,5 +93,28 @@ namespace BravaRex.XtuApplication
         };
 
         private const decimal DisabledValue = 0.0m;
+
+        public bool GetRebootOption(BravaRex.Common.XtuRebootOption rebootOption)
+        {
+            return this.runtimeStatusResolvers.Contains(Resolver(rebootOption));
+        }
+
+        public void SetRebootOption(BravaRex.Common.XtuRebootOption rebootOption, bool enabled)
+        {
+            // Each resolver is applied at most once, whatever the order of the calls.
+            this.runtimeStatusResolvers.Remove(Resolver(rebootOption));
+            if (enabled)
+            {
+                this.runtimeStatusResolvers.Add(Resolver(rebootOption));
+            }
+        }
+
+        // Each reboot option names the resolver it switches.
+        private static Action<IEnumerable<ProposableTuningControl>> Resolver(BravaRex.Common.XtuRebootOption rebootOption)
+        {
+            return rebootOption == BravaRex.Common.XtuRebootOption.SVIDToggleRebootOnDisable
+                ? (Action<IEnumerable<ProposableTuningControl>>)SVIDToggleRebootOnDisable
+                : FIVRFaultRebootOnDisable;
+        }
     }
 }

@@ -204,11 +204,11 @@ namespace BravaRex.Core.Server
 
             ITuning tuning = IoC.Resolve<ITuning>();
             IServiceInformation serviceInformation = IoC.Resolve<IServiceInformation>();
-            IoC.Resolve<IApplicationPersistence>();
+            IApplicationPersistence persistence = IoC.Resolve<IApplicationPersistence>();
             this.monitoring = IoC.Resolve<IMonitoring>();
             IGraphicsDriverResetAgent graphicsDriverResetAgent = IoC.Resolve<IGraphicsDriverResetAgent>();
             IEvritraApp evritraApp = IoC.Resolve<IEvritraApp>();
-            this.services = new CoreServices(tuning, this.monitoring, serviceInformation, graphicsDriverResetAgent, evritraApp);
+            this.services = new CoreServices(tuning, this.monitoring, serviceInformation, persistence, IoC.Resolve<IOneWayRunTimeControls>(), graphicsDriverResetAgent, evritraApp);
 
             string port = Setting(configList, TcpPortSetting);
             this.tcpPort = string.IsNullOrEmpty(port) ? DefaultTcpPort : int.Parse(port);

@@ -198,6 +198,24 @@ namespace BravaRex.Core.Server
             }
         }
 
+        /// <summary>
+        /// Tells whether the saved settings are restored.
+        /// </summary>
+        /// <returns>True when they are.</returns>
+        public bool GetDoRestoreUserValuesOnBoot()
+        {
+            return this.persistence.RestoreEnabled;
+        }
+
+        /// <summary>
+        /// Sets whether the saved settings are restored.
+        /// </summary>
+        /// <param name="val">True to restore them.</param>
+        public void SetDoRestoreUserValuesOnBoot(bool val)
+        {
+            this.persistence.RestoreEnabled = val;
+        }
+
         private static XtuTuningControl ToXtuControl(ProposableTuningControl control)
         {
             return new XtuTuningControl

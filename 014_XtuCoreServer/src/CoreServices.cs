@@ -24,6 +24,10 @@ namespace BravaRex.Core.Server
 
         private readonly IServiceInformation serviceInformation;
 
+        private readonly IApplicationPersistence persistence;
+
+        private readonly IOneWayRunTimeControls oneWayRunTimeControls;
+
         private readonly IGraphicsDriverResetAgent graphicsDriverResetAgent;
 
         private readonly IEvritraApp evritraApp;
@@ -34,13 +38,17 @@ namespace BravaRex.Core.Server
         /// <param name="tuning">The tuning system.</param>
         /// <param name="monitoring">The monitoring system.</param>
         /// <param name="serviceInformation">The service information.</param>
+        /// <param name="persistence">The settings persistence.</param>
+        /// <param name="oneWayRunTimeControls">The run-time resolvers of the reboot need.</param>
         /// <param name="graphicsDriverResetAgent">The graphics driver reset agent.</param>
         /// <param name="evritraApp">The OC utility.</param>
-        public CoreServices(ITuning tuning, IMonitoring monitoring, IServiceInformation serviceInformation, IGraphicsDriverResetAgent graphicsDriverResetAgent, IEvritraApp evritraApp)
+        public CoreServices(ITuning tuning, IMonitoring monitoring, IServiceInformation serviceInformation, IApplicationPersistence persistence, IOneWayRunTimeControls oneWayRunTimeControls, IGraphicsDriverResetAgent graphicsDriverResetAgent, IEvritraApp evritraApp)
         {
             this.tuning = tuning;
             this.monitoring = monitoring;
             this.serviceInformation = serviceInformation;
+            this.persistence = persistence;
+            this.oneWayRunTimeControls = oneWayRunTimeControls;
             this.graphicsDriverResetAgent = graphicsDriverResetAgent;
             this.evritraApp = evritraApp;
             this.HookEvents();

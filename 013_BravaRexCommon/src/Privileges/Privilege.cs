@@ -8,9 +8,10 @@ namespace BravaRex.Common.Privileges
     /// <summary>
     /// Enables named privileges in the process token for the life of the object and disables
     /// again those that it enabled when disposed. Where the token API is missing (not Windows),
-    /// nothing is enabled and the caller's request goes on to fail or succeed by itself.
+    /// nothing is enabled and the caller's request goes on to fail or succeed by itself. An
+    /// instance made with the constructor is the service's <see cref="IPrivilege"/>.
     /// </summary>
-    public sealed class Privilege : IDisposable
+    public sealed class Privilege : IDisposable, IPrivilege
     {
         private const uint SePrivilegeEnabled = 0x2;
         private const uint TokenAdjustPrivileges = 0x20;
@@ -18,8 +19,22 @@ namespace BravaRex.Common.Privileges
 
         private readonly List<string> enabled = new List<string>();
 
-        private Privilege()
+        /// <summary>
+        /// Initializes a new instance of the <see cref="Privilege"/> class, which holds no
+        /// privilege.
+        /// </summary>
+        public Privilege()
         {
+        }
+
+        /// <summary>
+        /// Enables the given privileges.
+        /// </summary>
+        /// <param name="privileges">The privilege names.</param>
+        /// <returns>The object that disables them again when disposed.</returns>
+        public IDisposable Elevate(IEnumerable<string> privileges)
+        {
+            return ElevatePrivileges(new List<string>(privileges).ToArray());
         }
 
         /// <summary>
