@@ -226,7 +226,7 @@ namespace BravaRex.Core.Server
                 ProposedValue = control.Proposed,
                 BootValue = control.AtBoot,
                 RequiresReboot = control.RebootRequired,
-                SupportedValues = control.SupportedValues.ToList(),
+                SupportedValues = control.SupportedValues?.ToList(),
                 ReadOnly = !control.Settable,
                 Enabled = control.Enabled,
                 RealtimeOnly = control.SupportsDynamicMode,
