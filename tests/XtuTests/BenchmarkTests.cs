@@ -32,7 +32,7 @@ namespace XtuTests
             Process process = new ProcessLaunchLibrary().LaunchDeelevatedProcess(benchmark, "\"" + results + "\"");
             Assert.True(process.WaitForExit(60000));
             string line = File.ReadLines(results).First(l => l.StartsWith("1024:", StringComparison.Ordinal));
-            decimal expected = 1307 / decimal.Parse(line.Split(':')[1], CultureInfo.InvariantCulture);
+            decimal expected = (1 / decimal.Parse(line.Split(':')[1], CultureInfo.InvariantCulture)) * 1307;
 
             decimal score = 0;
             string failure = null;
