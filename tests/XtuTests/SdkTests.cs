@@ -43,6 +43,7 @@ namespace XtuTests
     {
         private readonly CoreServer server = new CoreServer();
         private readonly AppDomain domain;
+        private readonly string config;
 
         public SdkServer()
         {
@@ -58,9 +59,9 @@ namespace XtuTests
             });
             this.server.Start();
 
-            string config = Path.Combine(Path.GetTempPath(), "SdkTests" + port + ".config");
-            File.WriteAllText(config, "<configuration><appSettings><add key=\"XtuTcpPort\" value=\"" + port + "\" /></appSettings></configuration>");
-            this.domain = AppDomain.CreateDomain("Sdk", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            this.config = Path.Combine(Path.GetTempPath(), "SdkTests" + port + ".config");
+            File.WriteAllText(this.config, "<configuration><appSettings><add key=\"XtuTcpPort\" value=\"" + port + "\" /></appSettings></configuration>");
+            this.domain = AppDomain.CreateDomain("Sdk", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = this.config });
             this.Sdk = (SdkDomain)this.domain.CreateInstanceAndUnwrap(typeof(SdkDomain).Assembly.FullName, typeof(SdkDomain).FullName);
         }
 
@@ -70,6 +71,7 @@ namespace XtuTests
         {
             AppDomain.Unload(this.domain);
             this.server.Dispose();
+            File.Delete(this.config);
         }
     }
 
