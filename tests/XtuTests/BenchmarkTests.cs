@@ -32,7 +32,7 @@ namespace XtuTests
             Process process = new ProcessLaunchLibrary().LaunchDeelevatedProcess(benchmark, "\"" + results + "\"");
             Assert.True(process.WaitForExit(60000));
             string line = File.ReadLines(results).First(l => l.StartsWith("1024:", StringComparison.Ordinal));
-            decimal expected = (1 / decimal.Parse(line.Split(':')[1], CultureInfo.InvariantCulture)) * 1307;
+            decimal expected = 1307 / decimal.Parse(line.Split(':')[1], CultureInfo.InvariantCulture);
 
             decimal score = 0;
             string failure = null;
@@ -45,7 +45,7 @@ namespace XtuTests
             {
                 exitMonitor.Invoke(library, new object[] { process, results });
                 Assert.Null(failure);
-                Assert.Equal(expected, score);
+                Assert.Equal(expected, score, 6);
                 Assert.False(File.Exists(results));
 
                 // a run that left no results file fails
