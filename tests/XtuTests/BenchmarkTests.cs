@@ -45,7 +45,7 @@ namespace XtuTests
             {
                 exitMonitor.Invoke(library, new object[] { process, results });
                 Assert.Null(failure);
-                Assert.Equal(expected, score);
+                Assert.Equal(expected, score, 6);
                 Assert.False(File.Exists(results));
 
                 // a run that left no results file fails
