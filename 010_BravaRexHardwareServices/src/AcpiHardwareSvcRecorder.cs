@@ -267,7 +267,6 @@ namespace BravaRex.HardwareServices
 
         public uint GetInterfaceVersion()
         {
-            // The record tag is spelled GetInterfaceVerion to match the enum member as declared.
             AcpiMethodCallRecord record = new AcpiMethodCallRecord() { MethodCall = AcpiMethodCallType.GetInterfaceVersion, TimeStamp = DateTime.Now };
             uint returnValue;
             try

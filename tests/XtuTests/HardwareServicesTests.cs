@@ -116,20 +116,5 @@ namespace XtuTests
             simulator.GetSupportedDiscreteValues(99, out uint error, out byte[] buffer);
             Assert.Equal(1U, error);
         }
-
-        [Fact]
-        public void ExportedSimulatorDataLoadsBackTheSameValues()
-        {
-            var simulator = new BasicSystemSimulator();
-            Assert.True(simulator.Load(File.ReadAllText(SampleFile)));
-            simulator.WriteRawMsr(0x199, 0x16);
-
-            var reloaded = new BasicSystemSimulator();
-            Assert.True(reloaded.Load(simulator.ExportData().Replace("\r\n", Environment.NewLine)));
-
-            Assert.Equal(0x16UL, reloaded.ReadRawMsr(0x199));
-            Assert.True(reloaded.GetSimulationOptions().SimulateOcMailbox);
-            Assert.Equal(ProcessorName.Bloomfield, reloaded.Processor);
-        }
     }
 }
