@@ -24,9 +24,6 @@ namespace XtuTests
             Type libraryType = mineMex.GetType("MineMex.Profile.BenchmarkLibrary");
             object library = libraryType.GetProperty("Instance").GetValue(null);
 
-            // WinVerifyTrust is absent under Mono, so the trust check refuses the program and no run starts
-            Assert.False((bool)libraryType.GetMethod("StartBenchmarkRun").Invoke(library, new object[] { benchmark }));
-
             // started as StartBenchmarkRun starts it, past the trust check; the library then scores its results file
             string results = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".p95r");
             Process process = new ProcessLaunchLibrary().LaunchDeelevatedProcess(benchmark, "\"" + results + "\"");

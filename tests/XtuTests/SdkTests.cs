@@ -7,6 +7,7 @@ namespace XtuTests
     using System.Net;
     using System.Net.Sockets;
     using System.Threading;
+    using System.Xml.Linq;
     using BravaRex.Common;
     using BravaRex.Core.Server;
     using MineMex.Monitoring;
@@ -130,6 +131,26 @@ namespace XtuTests
             // Every served control has metadata; the memory frequency follows the memory ratio;
             // the sample is a locked part, so the minimum requirements are not met.
             Assert.Equal(new object[] { true, "Memory Multiplier", "x", true, "19=12;3489660929=1599.96", true, 12m, false }, result);
+        }
+
+        [Fact]
+        public void TheDefaultProfileExportsTheCurrentControlsAsSchemaXml()
+        {
+            string[] export = this.sdk.Call(() =>
+            {
+                ServiceInfoLibrary.Instance.Initialize();
+                string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xtu");
+                ExportState state = ProfileLibrary.Instance.ExportProfile("Default", file);
+                string text = File.ReadAllText(file);
+                File.Delete(file);
+                return new[] { state.ToString(), text };
+            });
+
+            Assert.Equal(ExportState.ExportSucceeded.ToString(), export[0]);
+            XDocument xml = XDocument.Parse(export[1]);
+            XNamespace ns = ProfileLibrary.ProfileSchemaNamespace;
+            Assert.Equal("Default", xml.Root.Element(ns + "ProfileName").Value);
+            Assert.Equal(new[] { "1", "19", "20", "47", "48", "58", "100" }, xml.Descendants(ns + "TuningItem").Select(i => i.Element(ns + "ControlId").Value).Take(7));
         }
 
         [Fact]
