@@ -1,3 +1,4 @@
+// Stand-in for the Windows host of the updates module (011): records program requests, runs none.
 using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
