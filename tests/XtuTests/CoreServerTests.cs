@@ -1,9 +1,15 @@
 namespace XtuTests
 {
+    using System;
     using System.Collections.Generic;
     using System.Collections.Specialized;
+    using System.IO;
+    using System.Linq;
+    using System.Threading;
     using BravaRex.Common;
+    using BravaRex.Core;
     using BravaRex.Core.Server;
+    using BravaRex.HardwareServices;
     using Xunit;
 
     /// <summary>
@@ -21,9 +27,42 @@ namespace XtuTests
         }
     }
 
-    [Collection("CoreServer")]
+    /// <summary>
+    /// The start-up chain on the sample simulator file, through the server's contract objects.
+    /// The servers share the process's container, so these tests run with its other users, one at a time.
+    /// </summary>
+    [Collection("IoC")]
     public class CoreServerTests
     {
+        /// <summary>
+        /// Starts a server in this process on the sample file, without settings saved before.
+        /// </summary>
+        internal static CoreServer DirectServer()
+        {
+            File.Delete(Path.Combine(FileSystemCommon.XtuDataDirectory, "PerformanceSettings.bin"));
+            var server = new CoreServer();
+            server.DirectInitialize("XtuTests", "SmackoverBloomfield.txt", AppDomain.CurrentDomain.BaseDirectory);
+            return server;
+        }
+
+        internal static List<XtuTuningProposalResult> Propose(IXtuTuning tuning, uint id, decimal value, bool accepted = true)
+        {
+            List<XtuTuningProposalResult> delta;
+            bool requiresReboot;
+            Assert.Equal(accepted, tuning.ProposeChange(new List<XtuTuningProposal> { new XtuTuningProposal { Id = id, Value = value } }, out delta, out requiresReboot));
+            return delta;
+        }
+
+        internal static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 300 && !condition(); i++)
+            {
+                Thread.Sleep(100);
+            }
+
+            Assert.True(condition());
+        }
+
         [Fact]
         public void TheRunnerBindsFromTheListThenTheSettingsThenTheDefault()
         {
@@ -37,6 +76,111 @@ namespace XtuTests
             InitializationRunner.Run(new[] { typeof(RecordingFixture).Assembly }, list, "XtuService", settings);
 
             Assert.Equal(new object[] { "sim.txt", true, 7 }, RecordingFixture.Bound);
+        }
+
+        [Fact]
+        public void TheControlsCarryTheFilesValues()
+        {
+            using (var server = DirectServer())
+            {
+                XtuTuningControl memoryRatio = server.Tuning.GetAllControls().Single(c => c.Id == 19);
+
+                Assert.Equal(new[] { 8m, 10m, 10m, 10m }, new[] { memoryRatio.DefaultValue, memoryRatio.ActiveValue, memoryRatio.ProposedValue, memoryRatio.BootValue });
+                Assert.Equal(new[] { 6m, 8m, 10m, 12m }, memoryRatio.SupportedValues);
+                Assert.True(memoryRatio.RequiresReboot);
+                Assert.Equal(server.Tuning.GetAllControls().Select(c => c.Id), server.Tuning.GetControlIds());
+            }
+        }
+
+        [Fact]
+        public void AProposalBringsItsDependentControlAlongAndIsDiscarded()
+        {
+            using (var server = DirectServer())
+            {
+                // The long package power limit may not fall below the short one, which follows it down.
+                List<XtuTuningProposalResult> delta = Propose(server.Tuning, 48, 50);
+                Assert.Equal(50, delta.Single(r => r.Id == 47).Value);
+                Assert.Equal(50, server.Tuning.GetControl(47).ProposedValue);
+
+                List<XtuTuningProposalResult> discarded;
+                server.Tuning.DiscardChanges(out discarded);
+
+                Assert.Contains(discarded, r => r.Id == 47 && r.Value == 60);
+                Assert.Equal(60, server.Tuning.GetControl(47).ProposedValue);
+            }
+        }
+
+        [Fact]
+        public void AValueOutsideTheSupportedListIsRefused()
+        {
+            using (var server = DirectServer())
+            {
+                Assert.Empty(Propose(server.Tuning, 19, 7, false));
+                Assert.Equal(10, server.Tuning.GetControl(19).ProposedValue);
+            }
+        }
+
+        [Fact]
+        public void AppliedValuesReachTheSimulatorAndAForcedApplyReboots()
+        {
+            using (var server = DirectServer())
+            {
+                var system = (SimulatedSystemMethods)IoC.Resolve<ISystemMethods>();
+                Propose(server.Tuning, 100, 30);
+                Assert.True(server.Tuning.ApplyChanges(false, 0));
+                Assert.Equal(30, server.Tuning.GetTuningControlByID(100));
+                Assert.Equal(0, system.RebootRequests);
+
+                Assert.True(server.Tuning.ApplyChanges(true, 0));
+                Assert.Equal(1, system.RebootRequests);
+            }
+        }
+
+        [Fact]
+        public void TheProcessorFamilyAndTheXmpProfileComeFromTheFile()
+        {
+            using (var server = DirectServer())
+            {
+                Assert.Equal((int)ProcessorFamily.Processor, server.Tuning.GetProcessorFamily());
+                var profile = server.Tuning.GetXmpProfiles().Single().Single();
+                Assert.Equal(new[] { 19m, 8m }, new[] { profile.Id, profile.Value });
+                Assert.Empty(server.Tuning.GetDrives());
+            }
+        }
+
+        [Fact]
+        public void MonitoringRunsWhileAClientProcessWantsIt()
+        {
+            using (var server = DirectServer())
+            {
+                server.Monitoring.Start(1);
+                server.Monitoring.Start(2);
+                WaitFor(() => server.Monitoring.MonitorIsReady(15));
+                Assert.Equal(133.33m, server.Monitoring.GetValue(15));
+                Assert.Contains(server.Monitoring.GetMonitorIds(), m => m.Id == 15 && m.Maximum == 200);
+
+                server.Monitoring.Stop(1);
+                Assert.True(server.Monitoring.IsRunning());
+                server.Monitoring.Stop(2);
+                Assert.False(server.Monitoring.IsRunning());
+            }
+        }
+
+        [Fact]
+        public void AGraphicsDriverResetRestoresTheGraphicsControls()
+        {
+            using (var server = DirectServer())
+            {
+                Propose(server.Tuning, 100, 30);
+                Assert.True(server.Tuning.ApplyChanges(false, 0));
+
+                // The watchers of the servers started before share the event and may clear it
+                // first, so it is signalled until this server's agent has acted.
+                using (var reset = new EventWaitHandle(false, EventResetMode.ManualReset, "XtuGraphicsDriverReset"))
+                {
+                    WaitFor(() => reset.Set() && server.Tuning.GetControl(100).ActiveValue == 22);
+                }
+            }
         }
     }
 }
