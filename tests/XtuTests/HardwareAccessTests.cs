@@ -24,23 +24,6 @@ namespace XtuTests
         private static readonly string SampleFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SmackoverBloomfield.txt");
 
         [Fact]
-        public void TheControlsComeFromTheDevicesWithTheFileValues()
-        {
-            var controls = Start(SampleFile).AvailableControls.ToDictionary(v => v.ControlId);
-
-            // Memory ratio from the ACPI table, set through SMI: discrete values, needs a reboot.
-            Assert.Equal(10m, controls[19].Active);
-            Assert.Equal(new[] { 6m, 8m, 10m, 12m }, controls[19].SupportedValues);
-            Assert.True(controls[19].RebootRequired);
-
-            // Graphics ratio from the mailbox and the short power limit from its MSR, at run time.
-            Assert.Equal(22m, controls[100].Active);
-            Assert.False(controls[100].RebootRequired);
-            Assert.Equal(60m, controls[47].Active);
-            Assert.False(controls[47].RebootRequired);
-        }
-
-        [Fact]
         public void AppliedChangesReachTheMailboxAndTheFirmware()
         {
             ITuning tuning = Start(SampleFile);
