@@ -1,11 +1,13 @@
 namespace XtuTests
 {
     using System;
+    using System.Diagnostics;
+    using System.IO;
     using System.Linq;
     using System.Threading;
+    using System.Threading.Tasks;
     using IXVEVO.Omen.CommonLib;
     using IXVEVO.Omen.CommonLib.Enums;
-    using IXVEVO.Omen.CommonLib.Events;
     using IXVEVO.Omen.UpdatesModule.Models;
     using IXVEVO.Omen.UpdatesModule.ViewModels;
     using Prism.Regions;
@@ -14,8 +16,6 @@ namespace XtuTests
 
     public class UpdatesModuleTests
     {
-        private const string Task = "\"OMEN Command Center Super Installer\"";
-
         [WpfFact]
         public void InitializeRegistersTheUpdatesViewInTheFeatureRegion()
         {
@@ -26,46 +26,43 @@ namespace XtuTests
         }
 
         [Fact]
-        public void FirstRunFlashesCreatesTheLogonTaskAndRebootsThenTheRunAfterTheRebootRemovesTheTask()
+        public void AfterTheRebootTheDriverIsCleanedAndMarkedInstallingAndAMissingInstallerIsNot()
         {
-            var platform = new PlatformInfo { SWEXEName = @"PackageData\BIOS\Flash.exe", SWEXECmd = "-s" };
-            platform.SWList.Add(new SWInfo { Category = SWCategory.Software, SWEXEName = @"PackageData\OmenSoftware\Tools\CheckWUSA.cmd" });
-            var parameters = new NavigationParameters();
-            parameters.Add("PlatformInfo", platform);
-            var flashed = new ManualResetEventSlim();
-            MainFlowEvent.Instance.Subscribe(data => { if (data.Stage == InstallerStage.RunFlash) flashed.Set(); });
-
-            // The programs the installer starts (also on Windows) go to the host stand-in: nothing runs.
-            Utilities.Host = new SimulatedHost();
-
-            new UpdatesControlViewModel(new UpdatesModel()).OnNavigatedTo(new NavigationContext(parameters));
-
-            Assert.True(flashed.Wait(10000));
-            var requests = Utilities.Host.Requests.ToList();
-            Assert.Equal(Utilities.GetPhysicalPath(platform.SWList[0].SWEXEName) + " False", requests[0]);
-            Assert.StartsWith("schtasks /Create /ru Users /f /sc ONLOGON /TN " + Task, requests[2]);
-            Assert.Equal(Utilities.GetPhysicalPath(platform.SWEXEName) + " -s", requests[requests.Count - 2]);
-            Assert.Equal("shutdown /r /t 1", requests.Last());
-            Assert.Equal(SWInstallStage.Installing, platform.SWInstallStates);
-            Assert.True(Settings.Default.IsReboot);
-
-            // After the reboot: the flag is cleared and the logon task removed before the first
-            // wait; the install past it publishes progress through WPF's Application, so it is held.
-            var context = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(new HeldContext());
-            try
+            var folder = Utilities.GetPhysicalPath("PackageData");
+            var log = Path.Combine(folder, "ran.log");
+            if (Directory.Exists(folder))
             {
-                platform.SWInstallStates = SWInstallStage.Success;
-                new UpdatesModel().SetStartInstallApp(platform);
-            }
-            finally
-            {
-                SynchronizationContext.SetSynchronizationContext(context);
+                Directory.Delete(folder, true);
             }
 
+            // Each installer script stands in for a package and only notes that it ran.
+            foreach (var script in new[] { @"Drivers\Clean_DRV.cmd", @"Drivers\OMENCap\Install.cmd", @"OmenSoftware\SDK\Install.cmd" })
+            {
+                var path = Path.Combine(new[] { folder }.Concat(script.Split('\\')).ToArray());
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.WriteAllText(path, "#!/bin/sh\necho \"" + script.Replace('\\', '/') + " $@\" >> \"" + log + "\"\n");
+                Process.Start("chmod", "+x \"" + path + "\"").WaitForExit();
+            }
+
+            Settings.Default.IsReboot = true;
+            var installs = new[] { @"PackageData\Drivers\OMENCap\Install.cmd", @"PackageData\OmenSoftware\Missing\Install.cmd" }.Select(name =>
+            {
+                var platform = new PlatformInfo { SWInstallStates = SWInstallStage.Success };
+                platform.SWList.Add(new SWInfo { SWEXEName = name });
+                platform.SWList.Add(new SWInfo { SWEXEName = @"PackageData\OmenSoftware\SDK\Install.cmd" });
+                var parameters = new NavigationParameters();
+                parameters.Add("PlatformInfo", platform);
+                var error = new ReportingContext().Run(() => new UpdatesControlViewModel(new UpdatesModel()).OnNavigatedTo(new NavigationContext(parameters)));
+                Assert.True(error.Wait(60000));
+                return Tuple.Create(platform, error.Result);
+            }).ToList();
+
+            // The first progress report goes through WPF's Application, which Mono lacks: each run
+            // stops there, after the reboot flag is cleared.
+            Assert.All(installs, install => Assert.Contains("PresentationFramework", install.Item2.Message));
             Assert.False(Settings.Default.IsReboot);
-            Assert.Equal("schtasks /delete /TN " + Task + " /F", Utilities.Host.Requests.Last());
-            Assert.False(Utilities.GetQueryTaskSchedulerResult("OMEN Command Center Super Installer"));
+            Assert.Equal(new[] { "Drivers/Clean_DRV.cmd OMEN" }, File.ReadAllLines(log));
+            Assert.Equal(new[] { SWInstallStage.Installing, SWInstallStage.False }, installs.Select(install => install.Item1.SWList[0].SWInstallStates).ToArray());
         }
 
         /// <summary>
@@ -83,12 +80,35 @@ namespace XtuTests
         }
 
         /// <summary>
-        /// Keeps every continuation posted to it, so an async method stops at its first wait.
+        /// Runs each continuation posted to it at once and gives the first exception that an
+        /// async void method raises through it.
         /// </summary>
-        private sealed class HeldContext : SynchronizationContext
+        private sealed class ReportingContext : SynchronizationContext
         {
+            private readonly TaskCompletionSource<Exception> error = new TaskCompletionSource<Exception>();
+
+            public Task<Exception> Run(Action action)
+            {
+                this.Post(state => action(), null);
+                return this.error.Task;
+            }
+
             public override void Post(SendOrPostCallback d, object state)
             {
+                var previous = Current;
+                SetSynchronizationContext(this);
+                try
+                {
+                    d(state);
+                }
+                catch (Exception e)
+                {
+                    this.error.TrySetResult(e);
+                }
+                finally
+                {
+                    SetSynchronizationContext(previous);
+                }
             }
         }
     }

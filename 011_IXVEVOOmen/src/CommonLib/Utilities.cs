@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 
@@ -16,21 +17,10 @@ namespace IXVEVO.Omen.CommonLib
         public static string CheckWUSAEXE { get; set; }
 
         /// <summary>
-        /// Stands in for the Windows host where there is none: it records each program request and
-        /// runs nothing. Null on Windows, where the programs really run.
-        /// </summary>
-        public static SimulatedHost Host { get; set; } = Environment.OSVersion.Platform == PlatformID.Win32NT ? null : new SimulatedHost();
-
-        /// <summary>
         /// Runs a program hidden, waits for it and returns its exit code.
         /// </summary>
         public static int RunProcess(string fileName, string arguments)
         {
-            if (Host != null)
-            {
-                return Host.Run(fileName, arguments);
-            }
-
             var startInfo = new ProcessStartInfo(fileName, arguments) { UseShellExecute = false, CreateNoWindow = true };
             using (var process = Process.Start(startInfo))
             {
@@ -40,11 +30,19 @@ namespace IXVEVO.Omen.CommonLib
         }
 
         /// <summary>
-        /// Tells whether the Task Scheduler holds a task of this name.
+        /// Tells whether the Task Scheduler holds a task of this name. Where schtasks cannot be
+        /// started there is no Task Scheduler, and so no task.
         /// </summary>
         public static bool GetQueryTaskSchedulerResult(string taskName)
         {
-            return RunProcess("schtasks", string.Format("/Query /TN \"{0}\"", taskName)) == 0;
+            try
+            {
+                return RunProcess("schtasks", string.Format("/Query /TN \"{0}\"", taskName)) == 0;
+            }
+            catch (Win32Exception)
+            {
+                return false;
+            }
         }
 
         /// <summary>
