@@ -1,15 +1,18 @@
 namespace XtuTests
 {
     using System;
+    using System.Collections.Concurrent;
+    using System.Collections.Generic;
     using System.Diagnostics;
     using System.IO;
     using System.Linq;
-    using System.Threading;
-    using System.Threading.Tasks;
+    using System.Windows;
     using IXVEVO.Omen.CommonLib;
     using IXVEVO.Omen.CommonLib.Enums;
+    using IXVEVO.Omen.CommonLib.Events;
     using IXVEVO.Omen.UpdatesModule.Models;
     using IXVEVO.Omen.UpdatesModule.ViewModels;
+    using Newtonsoft.Json;
     using Prism.Regions;
     using Xunit;
     using Settings = IXVEVO.Omen.CommonLib.Properties.Settings;
@@ -26,7 +29,7 @@ namespace XtuTests
         }
 
         [Fact]
-        public void AfterTheRebootTheDriverIsCleanedAndMarkedInstallingAndAMissingInstallerIsNot()
+        public void AfterTheRebootTheItemsAreCleanedAndInstalledInOrderWithProgressAndAMissingInstallerIsReported()
         {
             var folder = Utilities.GetPhysicalPath("PackageData");
             var log = Path.Combine(folder, "ran.log");
@@ -40,29 +43,48 @@ namespace XtuTests
             {
                 var path = Path.Combine(new[] { folder }.Concat(script.Split('\\')).ToArray());
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
-                File.WriteAllText(path, "#!/bin/sh\necho \"" + script.Replace('\\', '/') + " $@\" >> \"" + log + "\"\n");
+                File.WriteAllText(path, "#!/bin/sh\necho " + script.Replace('\\', '/') + " \"$@\" >> \"" + log + "\"\n");
                 Process.Start("chmod", "+x \"" + path + "\"").WaitForExit();
             }
 
-            Settings.Default.IsReboot = true;
-            var installs = new[] { @"PackageData\Drivers\OMENCap\Install.cmd", @"PackageData\OmenSoftware\Missing\Install.cmd" }.Select(name =>
+            File.Delete(Utilities.GetPhysicalPath("PlatformInstall.data"));
+            if (Application.Current == null)
+            {
+                // The host's WPF application, through which the model reports.
+                new Application();
+            }
+
+            var progress = new List<InstallProgressObject>();
+            CommonPubSubEvent<InstallProgressObject>.Instance.Subscribe(report => { lock (progress) progress.Add(report); });
+            var stages = new BlockingCollection<InstallerStage>();
+            MainFlowEvent.Instance.Subscribe(data => stages.Add(data.Stage));
+            PlatformInfo NavigateAfterTheReboot(InstallerStage next, params string[] names)
             {
                 var platform = new PlatformInfo { SWInstallStates = SWInstallStage.Success };
-                platform.SWList.Add(new SWInfo { SWEXEName = name });
-                platform.SWList.Add(new SWInfo { SWEXEName = @"PackageData\OmenSoftware\SDK\Install.cmd" });
+                platform.SWList.AddRange(names.Select(name => new SWInfo { SWEXEName = name }));
                 var parameters = new NavigationParameters();
                 parameters.Add("PlatformInfo", platform);
-                var error = new ReportingContext().Run(() => new UpdatesControlViewModel(new UpdatesModel()).OnNavigatedTo(new NavigationContext(parameters)));
-                Assert.True(error.Wait(60000));
-                return Tuple.Create(platform, error.Result);
-            }).ToList();
+                Settings.Default.IsReboot = true;
+                new UpdatesControlViewModel(new UpdatesModel()).OnNavigatedTo(new NavigationContext(parameters));
+                Assert.True(stages.TryTake(out var stage, 60000));
+                Assert.Equal(next, stage);
+                Assert.False(Settings.Default.IsReboot);
+                return platform;
+            }
 
-            // The first progress report goes through WPF's Application, which Mono lacks: each run
-            // stops there, after the reboot flag is cleared.
-            Assert.All(installs, install => Assert.Contains("PresentationFramework", install.Item2.Message));
-            Assert.False(Settings.Default.IsReboot);
-            Assert.Equal(new[] { "Drivers/Clean_DRV.cmd OMEN" }, File.ReadAllLines(log));
-            Assert.Equal(new[] { SWInstallStage.Installing, SWInstallStage.False }, installs.Select(install => install.Item1.SWList[0].SWInstallStates).ToArray());
+            var installed = NavigateAfterTheReboot(InstallerStage.RunSingleApp, @"PackageData\Drivers\OMENCap\Install.cmd", @"PackageData\OmenSoftware\SDK\Install.cmd");
+            Assert.Equal(new[] { "Drivers/Clean_DRV.cmd OMEN", "Drivers/OMENCap/Install.cmd", "OmenSoftware/SDK/Install.cmd" }, File.ReadAllLines(log));
+            Assert.Equal(new[] { 20, 50, 50, 65, 100 }, progress.Select(report => report.Progress).ToArray());
+            Assert.Equal(CategoryUpdatesStatus.Done, progress.Last().Status);
+            var saved = JsonConvert.DeserializeObject<PlatformInfo>(File.ReadAllText(Utilities.GetPhysicalPath("PlatformInstall.data")));
+            Assert.Equal(SWInstallStage.Success, saved.SuperInstallStates);
+            Assert.All(saved.SWList.Concat(installed.SWList), item => Assert.Equal(SWInstallStage.Success, item.SWInstallStates));
+
+            progress.Clear();
+            var missing = NavigateAfterTheReboot(InstallerStage.Fail, @"PackageData\OmenSoftware\Missing\Install.cmd");
+            Assert.Equal(CategoryUpdatesStatus.Fail, progress.Single().Status);
+            Assert.Equal(SWInstallStage.False, missing.SWList[0].SWInstallStates);
+            Assert.EndsWith(@"Missing\Install.cmd not exist", File.ReadLines(@"C:\SYSTEM.SAV\Logs\OCCSuperInstaller\OCCSuperInstaller.log").Last());
         }
 
         /// <summary>
@@ -75,39 +97,6 @@ namespace XtuTests
                 if (Type.GetType("System.Windows.Controls.UserControl, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35") == null)
                 {
                     this.Skip = "WPF (PresentationFramework) is not available";
-                }
-            }
-        }
-
-        /// <summary>
-        /// Runs each continuation posted to it at once and gives the first exception that an
-        /// async void method raises through it.
-        /// </summary>
-        private sealed class ReportingContext : SynchronizationContext
-        {
-            private readonly TaskCompletionSource<Exception> error = new TaskCompletionSource<Exception>();
-
-            public Task<Exception> Run(Action action)
-            {
-                this.Post(state => action(), null);
-                return this.error.Task;
-            }
-
-            public override void Post(SendOrPostCallback d, object state)
-            {
-                var previous = Current;
-                SetSynchronizationContext(this);
-                try
-                {
-                    d(state);
-                }
-                catch (Exception e)
-                {
-                    this.error.TrySetResult(e);
-                }
-                finally
-                {
-                    SetSynchronizationContext(previous);
                 }
             }
         }
