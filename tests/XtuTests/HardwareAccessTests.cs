@@ -33,21 +33,22 @@ namespace XtuTests
         }
 
         [Fact]
-        public void MonitoringReadsTheRatioTimesTheReferenceClockAndTheCoreTemperatures()
+        public void MonitoringReadsTheCoreFrequencyAndTheCoreTemperaturesInsideTheirRanges()
         {
             using (CoreServerTests.DirectServer())
             {
                 IMonitoring monitoring = IoC.Resolve<IMonitoring>();
                 monitoring.Start();
-                for (int i = 0; i < 50 && !monitoring.CurrentValues.ContainsKey(7); i++)
+                for (int i = 0; i < 50 && !monitoring.AvailableControls.All(v => monitoring.CurrentValues.ContainsKey(v.MonitorId)); i++)
                 {
                     Thread.Sleep(100);
                 }
 
                 Assert.Equal(133.33m, monitoring.CurrentValues[15]);
-                Assert.Equal(20 * 133.33m, monitoring.CurrentValues[6]);
+                Assert.Equal(20 * 133.33m, monitoring.CurrentValues[5]);
                 Assert.Equal(40m, monitoring.CurrentValues[7]);
-                Assert.Equal(new uint[] { 6, 7, 8, 9, 10, 15 }, monitoring.AvailableControls.Select(v => v.MonitorId).OrderBy(v => v));
+                Assert.Equal(new uint[] { 5, 7, 8, 9, 10, 15 }, monitoring.AvailableControls.Select(v => v.MonitorId).OrderBy(v => v));
+                Assert.All(monitoring.AvailableControls, v => Assert.InRange(monitoring.CurrentValues[v.MonitorId], v.Minimum, v.Maximum));
             }
         }
 

@@ -35,7 +35,7 @@ namespace XtuTests
             monitors.Initialize();
 
             Assert.True(monitors.TryGetMonitor(5, out MonitorMetadata frequency));
-            Assert.Equal("Max Core Frequency", frequency.Name);
+            Assert.Equal("Processor Core Frequency", frequency.Name);
             Assert.True(monitors.TryGetMonitor(25, out MonitorMetadata temperature));
             Assert.Equal("Core 9 Temperature", temperature.Name);
             Assert.False(monitors.TryGetMonitor(999, out _));

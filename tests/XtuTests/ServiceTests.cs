@@ -100,8 +100,9 @@ namespace XtuTests
                 int client = Process.GetCurrentProcess().Id;
                 Assert.True(monitoring.Connect(client));
                 monitoring.Start(client);
-                CoreServerTests.WaitFor(() => monitoring.MonitorIsReady(15));
+                CoreServerTests.WaitFor(() => monitoring.MonitorIsReady(15) && monitoring.MonitorIsReady(5));
                 Assert.Equal(133.33m, monitoring.GetValue(15));
+                Assert.Equal(20 * 133.33m, this.Client<IEvritraUtilConfig>("EvritraUtilConfig").GetCurrentCpuFrequency());
                 monitoring.Stop(client);
                 Assert.False(monitoring.IsRunning());
             }

@@ -43,9 +43,10 @@ namespace BravaRex.HardwareAccess
             IoC.RegisterInstance<IHardwareAccessDevice>("MsrTuning", new MsrTuning(msrAccess));
             IoC.RegisterInstance<IHardwareAccessDevice>("OcMailboxTuning", new OcMailboxTuning(mailboxAccess, IoC.Resolve<IOcMailboxService>()));
 
-            // The reference clock first, so that each pass of monitoring has it before the ratios.
-            IoC.RegisterInstance<IHardwareMonitorAccess>("ReferenceClockMonitor", new ReferenceClockMonitor(IoC.Resolve<IIccHardwareService>()));
-            IoC.RegisterInstance<IHardwareMonitorAccess>("MsrMonitor", new MsrMonitor(msrAccess, platformInformation));
+            // The core frequency is read against the reference clock.
+            var referenceClockMonitor = new ReferenceClockMonitor(IoC.Resolve<IIccHardwareService>());
+            IoC.RegisterInstance<IHardwareMonitorAccess>("ReferenceClockMonitor", referenceClockMonitor);
+            IoC.RegisterInstance<IHardwareMonitorAccess>("MsrMonitor", new MsrMonitor(msrAccess, platformInformation, referenceClockMonitor));
         }
     }
 }

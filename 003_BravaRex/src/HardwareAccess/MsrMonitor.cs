@@ -8,16 +8,16 @@ namespace BravaRex.HardwareAccess
     using BravaRex.HardwareServices;
 
     /// <summary>
-    /// The monitors read from model-specific registers: the core ratio (monitor 6, which monitoring
-    /// turns into a frequency with the reference clock) and each physical core's temperature,
-    /// the temperature target less the core's digital thermal readout.
+    /// The monitors read from model-specific registers: the core frequency (monitor 5, the core
+    /// ratio times the reference clock, in MHz) and each physical core's temperature, the
+    /// temperature target less the core's digital thermal readout.
     /// </summary>
     public class MsrMonitor : IHardwareMonitorAccess
     {
         /// <summary>
-        /// The core ratio monitor.
+        /// The core frequency monitor.
         /// </summary>
-        private const uint CoreRatioMonitor = 6;
+        private const uint CoreFrequencyMonitor = 5;
 
         /// <summary>
         /// IA32_PERF_STATUS, whose bits 15:8 hold the current ratio.
@@ -50,6 +50,11 @@ namespace BravaRex.HardwareAccess
         private readonly IPlatformInformation platformInformation;
 
         /// <summary>
+        /// The reference clock monitor, which the core frequency is read against.
+        /// </summary>
+        private readonly IHardwareMonitorAccess referenceClock;
+
+        /// <summary>
         /// The monitors.
         /// </summary>
         private readonly List<HardwareMonitorData> monitors = new List<HardwareMonitorData>();
@@ -59,14 +64,22 @@ namespace BravaRex.HardwareAccess
         /// </summary>
         /// <param name="msrAccess">The register access.</param>
         /// <param name="platformInformation">The processor's facts, initialized.</param>
-        public MsrMonitor(IMsrAccess msrAccess, IPlatformInformation platformInformation)
+        /// <param name="referenceClock">The reference clock monitor: without its monitor there is no core frequency.</param>
+        public MsrMonitor(IMsrAccess msrAccess, IPlatformInformation platformInformation, IHardwareMonitorAccess referenceClock)
         {
             Contract.Assert(msrAccess != null, "msrAccess must not be null");
             Contract.Assert(platformInformation != null, "platformInformation must not be null");
+            Contract.Assert(referenceClock != null, "referenceClock must not be null");
             this.msrAccess = msrAccess;
             this.platformInformation = platformInformation;
+            this.referenceClock = referenceClock;
 
-            this.monitors.Add(new HardwareMonitorData { MonitorId = CoreRatioMonitor, Minimum = 0, Maximum = byte.MaxValue });
+            HardwareMonitorData clock = referenceClock.AvailableMonitors.FirstOrDefault();
+            if (clock != null)
+            {
+                this.monitors.Add(new HardwareMonitorData { MonitorId = CoreFrequencyMonitor, Minimum = 0, Maximum = byte.MaxValue * clock.Maximum });
+            }
+
             decimal temperatureTarget = this.msrAccess.ReadMsr(TemperatureTargetAddress, 16, 8);
             this.monitors.AddRange(CoreTemperatureMonitors.Take((int)platformInformation.NumPhysicalCpuCores).Select(
                 v => new HardwareMonitorData { MonitorId = v, Minimum = 0, Maximum = temperatureTarget }));
@@ -81,9 +94,10 @@ namespace BravaRex.HardwareAccess
 
         public decimal GetMonitorCurrentValue(uint monitorId)
         {
-            if (monitorId == CoreRatioMonitor)
+            if (monitorId == CoreFrequencyMonitor)
             {
-                return this.msrAccess.ReadMsr(PerfStatusAddress, 8, 8);
+                uint clockId = this.referenceClock.AvailableMonitors.First().MonitorId;
+                return this.msrAccess.ReadMsr(PerfStatusAddress, 8, 8) * this.referenceClock.GetMonitorCurrentValue(clockId);
             }
 
             int core = System.Array.IndexOf(CoreTemperatureMonitors, monitorId);

@@ -9,8 +9,8 @@ namespace BravaRex.HardwareAccess
 
     /// <summary>
     /// The reference clock monitor (15): the base clock's frequency in MHz, read from the ICC
-    /// clocks, with the range of the frequencies the clock supports. Monitoring multiplies the
-    /// ratio monitors by it.
+    /// clocks, with the range of the frequencies the clock supports. The core frequency monitor
+    /// multiplies the core ratio by it.
     /// </summary>
     public class ReferenceClockMonitor : IHardwareMonitorAccess
     {
