@@ -45,34 +45,64 @@ namespace XtuTests
         private readonly CoreServer server = new CoreServer();
         private readonly AppDomain domain;
         private readonly string config;
+        private readonly string port;
 
         public SdkServer()
+            : this(true)
+        {
+        }
+
+        internal SdkServer(bool start)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            string port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+            this.port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
             listener.Stop();
 
-            this.server.Initialize(new List<ConfigurationParameter>
+            if (start)
             {
-                new ConfigurationParameter { ParameterName = "simulatorFile", ParameterValue = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SmackoverBloomfield.txt") },
-                new ConfigurationParameter { ParameterName = CoreServer.TcpPortSetting, ParameterValue = port },
-            });
-            this.server.Start();
+                this.Start();
+            }
 
-            this.config = Path.Combine(Path.GetTempPath(), "SdkTests" + port + ".config");
-            File.WriteAllText(this.config, "<configuration><appSettings><add key=\"XtuTcpPort\" value=\"" + port + "\" /></appSettings></configuration>");
+            this.config = Path.Combine(Path.GetTempPath(), "SdkTests" + this.port + ".config");
+            File.WriteAllText(this.config, "<configuration><appSettings><add key=\"XtuTcpPort\" value=\"" + this.port + "\" /></appSettings></configuration>");
             this.domain = AppDomain.CreateDomain("Sdk", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = this.config });
             this.Sdk = (SdkDomain)this.domain.CreateInstanceAndUnwrap(typeof(SdkDomain).Assembly.FullName, typeof(SdkDomain).FullName);
         }
 
         public SdkDomain Sdk { get; }
 
+        internal void Start()
+        {
+            this.server.Initialize(new List<ConfigurationParameter>
+            {
+                new ConfigurationParameter { ParameterName = "simulatorFile", ParameterValue = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SmackoverBloomfield.txt") },
+                new ConfigurationParameter { ParameterName = CoreServer.TcpPortSetting, ParameterValue = this.port },
+            });
+            this.server.Start();
+        }
+
         public void Dispose()
         {
             AppDomain.Unload(this.domain);
             this.server.Dispose();
             File.Delete(this.config);
+        }
+    }
+
+    [Collection("IoC")]
+    public class SdkConnectionTests
+    {
+        [Fact]
+        public void TheSdkConnectsToAServiceThatStartsListeningAfterItsFirstAttempt()
+        {
+            using (var server = new SdkServer(false))
+            {
+                var initialize = System.Threading.Tasks.Task.Run(() => server.Sdk.Call(() => ServiceInfoLibrary.Instance.Initialize()));
+                Thread.Sleep(1000);
+                server.Start();
+                Assert.True(initialize.Result);
+            }
         }
     }
 

@@ -159,9 +159,6 @@ namespace XtuTests
                 key.SetValue("DisableEvritraProfileCheck", 1);
             }
 
-            // The button and the level change run on pool threads, which the tests running beside
-            // this one may hold for a while.
-            ThreadPool.SetMinThreads(32, 32);
             try
             {
                 using (var server = StartServer())
@@ -173,7 +170,8 @@ namespace XtuTests
 
                     config.SetSelectedProfileLevel(2);
 
-                    CoreServerTests.WaitFor(() => config.GetSelectedProfileLevel() == 2 && server.Tuning.GetControl(47).ActiveValue == 80);
+                    CoreServerTests.WaitFor(() => server.Tuning.GetControl(47).ActiveValue == 80);
+                    Assert.Equal(2, config.GetSelectedProfileLevel());
                 }
             }
             finally

@@ -48,11 +48,13 @@ namespace MineMex.Common
 
             while (retries < retryCount)
             {
-                T s = factory.CreateChannel();
-                ((IContextChannel)s).OperationTimeout = new TimeSpan(0, 0, operationTimeout / 1000);
-
                 try
                 {
+                    // Under Mono the channel connects when it is created, so a refused connection
+                    // is a failed attempt too.
+                    T s = factory.CreateChannel();
+                    ((IContextChannel)s).OperationTimeout = new TimeSpan(0, 0, operationTimeout / 1000);
+
                     // A false return counts as a failed attempt and is retried, just like an
                     // exception.
                     if (connectToObject(s))

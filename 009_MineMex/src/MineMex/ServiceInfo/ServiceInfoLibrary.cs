@@ -371,7 +371,16 @@ namespace MineMex.ServiceInfo
         {
             // Names are compared after invariant upper-casing, so the match ignores case in the
             // same way on every culture.
-            var xtuService = ServiceController.GetServices().FirstOrDefault(p => p.ServiceName.ToUpper(CultureInfo.InvariantCulture) == "XtuService".ToUpper(CultureInfo.InvariantCulture));
+            ServiceController xtuService = null;
+            try
+            {
+                xtuService = ServiceController.GetServices().FirstOrDefault(p => p.ServiceName.ToUpper(CultureInfo.InvariantCulture) == "XtuService".ToUpper(CultureInfo.InvariantCulture));
+            }
+            catch (NotImplementedException)
+            {
+                // Mono lists no services on Unix: the service reads as not found.
+            }
+
             if (xtuService == null)
             {
                 Log.LogError("Could not find XTU service.");
