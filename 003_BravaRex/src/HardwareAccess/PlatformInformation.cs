@@ -131,6 +131,7 @@ namespace BravaRex.HardwareAccess
             uint powerManagement = this.msrAccess.ReadCpuInfo(PowerManagementLeaf).FirstOrDefault();
             this.IsTurboCapable = (powerManagement & 0x2) != 0;
             this.FavoredCoreSupported = (powerManagement & 0x4000) != 0;
+            this.ProcessorConstants.SupportsFavoredCoreRatio = this.FavoredCoreSupported;
 
             // Bit 16 enables enhanced SpeedStep; bit 38 disables turbo.
             this.EistIsEnabled = this.msrAccess.ReadMsr(MiscEnableAddress, 16, 1) == 1;
