@@ -8,7 +8,6 @@ namespace XtuTests
     using System.Net;
     using System.Net.Sockets;
     using System.ServiceModel;
-    using System.Threading;
     using BravaRex.Common;
     using BravaRex.Core;
     using BravaRex.Core.Server;
@@ -170,6 +169,8 @@ namespace XtuTests
 
                     config.SetSelectedProfileLevel(2);
 
+                    // Waits on the server: under Mono a client polling this in-process server can
+                    // keep the pool from starting the queued level change.
                     CoreServerTests.WaitFor(() => server.Tuning.GetControl(47).ActiveValue == 80);
                     Assert.Equal(2, config.GetSelectedProfileLevel());
                 }
