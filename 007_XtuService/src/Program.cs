@@ -74,7 +74,7 @@ namespace XtuService
         }
 
         Console.Error.WriteLine(e.Message);
-        // Only failures that escape reach here; Install reports its own errors and never throws.
+        // A failing install or uninstall reaches here too.
         returnCode = -1;
       }
 

@@ -78,8 +78,8 @@ namespace XtuService
     /// </summary>
     protected override void OnStop()
     {
-      // The server is stopped before it is disposed. OnStop is reached both from the Service
-      // Control Manager and from SessionEnded.
+      // The server is stopped before it is disposed. OnStop is reached from the Service Control
+      // Manager, also when ServiceStopRequested or SessionEnded asks it to Stop.
       coreServer.Stop();
       coreServer.Dispose();
       this.Dispose();
@@ -93,9 +93,9 @@ namespace XtuService
     private void SessionEnded(object sender, SessionEndedEventArgs e)
     {
       // Unhooks first, so a repeated SessionEnded event does not run the stop and dispose sequence
-      // again.
+      // again; Stop tells the Service Control Manager, which then calls OnStop.
       SystemEvents.SessionEnded -= this.SessionEnded;
-      this.OnStop();
+      this.Stop();
     }
 
     /// <summary>

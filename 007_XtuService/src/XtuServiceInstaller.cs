@@ -19,7 +19,7 @@ namespace XtuService
     public XtuServiceInstaller()
     {
       // Automatic start means the service starts at boot without a manual start command.
-      this.ServiceName = "XTU3SERVICE";
+      this.ServiceName = "XTUService";
       this.DisplayName = "Intel(R) Extreme Tuning Utility Service";
       this.Description = string.Empty;
       this.StartType = ServiceStartMode.Automatic;
@@ -74,9 +74,9 @@ namespace XtuService
       }
       catch (Exception e)
       {
-        // Only the message is printed here, so Install never throws to its caller, and Main still
-        // returns 0.
+        // The message is printed here, and the failure goes on to Main, which returns -1.
         Console.Error.WriteLine(e.Message);
+        throw;
       }
     }
   }
