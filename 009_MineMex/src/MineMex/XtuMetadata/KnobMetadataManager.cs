@@ -562,7 +562,10 @@ namespace MineMex.XtuMetadata
                         result.Ratio = GetStringFromNode(items, "Ratio");
 
                         // add the new command to the dictionary
-                        this.knobDict.Add(result.ControlId, result);
+                        if (result.ControlId != uint.MaxValue)
+                        {
+                            this.knobDict.Add(result.ControlId, result);
+                        }
                     }
                 }
             }
