@@ -97,8 +97,8 @@ namespace MineMex.Profile
         public static ProfileHelperMethods Instance
         {
             // The lock makes sure only one thread constructs the instance, so the tuning library
-            // is queried once even when several callers arrive together; the read after the lock
-            // sees whichever instance was stored.
+            // is queried once even when several callers arrive together; the read inside the lock
+            // sees the instance stored, which ResetInstance cannot clear in between.
             get
             {
                 lock (instanceLocker)
@@ -107,19 +107,22 @@ namespace MineMex.Profile
                     {
                         instance = new ProfileHelperMethods();
                     }
+
+                    return instance;
                 }
-                return instance;
             }
             
         }
         /// <summary>
         /// Clearing the field makes the next Instance read build a new object and re-read controls
-        /// and hardware. It does not take the lock, so a caller racing with Instance may still get
-        /// the old object.
+        /// and hardware. A caller racing with Instance may still get the old object.
         /// </summary>
         public static void ResetInstance()
         {
-            instance = null;
+            lock (instanceLocker)
+            {
+                instance = null;
+            }
         }
 
         /// <summary>
