@@ -124,7 +124,10 @@ namespace MineMex.StressTesting
         /// <returns>collected temperatures</returns>
         public List<decimal> GetTemperatures()
         {
-            return temperatureData.ToList();
+            lock (this.temperatureData)
+            {
+                return temperatureData.ToList();
+            }
         }
 
         /// <summary>
@@ -271,7 +274,11 @@ namespace MineMex.StressTesting
                         try
                         {
                             decimal temp = this.temperatureReadMethod();
-                            this.temperatureData.Enqueue(temp);
+                            lock (this.temperatureData)
+                            {
+                                this.temperatureData.Enqueue(temp);
+                            }
+
                             Log.LogInformation("CPU Core Temperature: {0}", temp);
 
                             lastTempReadTime = DateTime.Now;
