@@ -38,9 +38,6 @@ namespace MineMex.StressTesting
             Contract.Assert(processLibrary != null, "processLibrary must not be null");
             this.processLibrary = processLibrary;
             TestState = StressTestState.None;
-            // Static SystemEvents holds a reference to this instance, so the finalizer below will
-            // not run while the handler is still subscribed.
-            SystemEvents.PowerModeChanged += OnPowerEvent;
         }
 
         ~StressTestBase()
@@ -161,6 +158,9 @@ namespace MineMex.StressTesting
             this.startStressTimer();
 
             this.testDuration = duration;
+            // Static SystemEvents holds a reference to this instance while a test runs; RunThread
+            // unsubscribes when the test ends.
+            SystemEvents.PowerModeChanged += OnPowerEvent;
             // Uses a new thread on each Start; the previous thread is not joined here.
             testThread = new Thread(new ThreadStart(this.RunThread));
             testThread.Start();
@@ -341,6 +341,7 @@ namespace MineMex.StressTesting
                 // Test completion hook-in
                 TestCompleted();
                 SleepCoverage.RestoreSleep();
+                SystemEvents.PowerModeChanged -= this.OnPowerEvent;
             }
         }
 
