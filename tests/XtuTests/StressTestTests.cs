@@ -23,7 +23,7 @@ namespace XtuTests
                 .Returns((string path, string args) =>
                 {
                     Process process = new ProcessLaunchLibrary().LaunchDeelevatedProcess(path, args);
-                    this.launched.Add(process);
+                    this.launched.Add(Process.GetProcessById(process.Id));
                     return process;
                 });
         }

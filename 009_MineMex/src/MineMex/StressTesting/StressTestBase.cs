@@ -306,6 +306,7 @@ namespace MineMex.StressTesting
                 if (null != this.currentProcess && false == this.currentProcess.HasExited)
                 {
                     this.currentProcess.Kill();
+                    this.currentProcess.Dispose();
                     this.currentProcess = null;
                 }
             }
@@ -331,6 +332,12 @@ namespace MineMex.StressTesting
                     {
                         Log.LogInformation("--------------------------Stress test being killed.---------------------------");
                         this.currentProcess.Kill();
+                    }
+
+                    if (null != this.currentProcess)
+                    {
+                        this.currentProcess.Dispose();
+                        this.currentProcess = null;
                     }
                 }
                 catch (Exception e)
