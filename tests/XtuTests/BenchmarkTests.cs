@@ -46,7 +46,7 @@ namespace XtuTests
                 Assert.False(File.Exists(results));
 
                 // a run that left no results file fails
-                exitMonitor.Invoke(library, new object[] { process, results });
+                exitMonitor.Invoke(library, new object[] { new ProcessLaunchLibrary().LaunchDeelevatedProcess(benchmark, string.Empty), results });
                 Assert.NotNull(failure);
             }
             finally

@@ -162,9 +162,6 @@ namespace MineMex.Profile
                         Log.LogInformation("Starting benchmark process: {0}", new object[] { benchmarkPath });
                         Process process = this.processLauncher.ValidateAndLaunchProcess(benchmarkPath, benchmarkParams);
 
-                        // Prevent system sleep during the benchmark run.
-                        SleepCoverage.DelaySleep();
-
                         // (An exception would be thrown at this point if it fails)
                         // Validated process is safe
                         if (process == null)
@@ -177,9 +174,6 @@ namespace MineMex.Profile
 
                         // Save off process
                         this.benchmarkProcess = process;
-
-                        // Restore sleep
-                        SleepCoverage.RestoreSleep();
 
                         // Return success
                         returnValue = true;
@@ -282,6 +276,9 @@ namespace MineMex.Profile
                     // Create the current Benchmark score, temperature and CPU System data to be exported to HWBOT
                     var exportstate = profileLibrary.ExportProfile((IntelOcSdkConstants.HwbotProfileName), profileFilePath);
 
+                    // Now remove the dummy profile since it used only for HWBOT upload purpose.
+                    profileLibrary.RemoveProfile(IntelOcSdkConstants.HwbotProfileName);
+
                     if (exportstate != ExportState.ExportSucceeded)
                     {
                         if (exportstate == ExportState.ExportPrevented)
@@ -291,17 +288,14 @@ namespace MineMex.Profile
 
                         return HwbotProfileUploadStatus.HWBOT_UPLOAD_FAILED;
                     }
-
-                    // Now remove the dummy profile since it used only for HWBOT upload purpose.
-                    profileLibrary.RemoveProfile(IntelOcSdkConstants.HwbotProfileName);
                 }
                 else
                 {
-                    // Get the profile path in order to export the profile to HWBOT
-                    profileFilePath = Path.Combine(FileSystemCommon.XtuTempDirectory, profileName);
-
                     if (profileName != null)
                     {
+                        // Get the profile path in order to export the profile to HWBOT
+                        profileFilePath = Path.Combine(FileSystemCommon.XtuTempDirectory, profileName);
+
                         var exportstate = profileLibrary.ExportProfile(profileName, profileFilePath);
 
                         if (exportstate != ExportState.ExportSucceeded)
@@ -410,14 +404,22 @@ namespace MineMex.Profile
             // Lock can't span an async operation...
             try
             {
+                // Prevent system sleep during the benchmark run (the state belongs to this thread).
+                SleepCoverage.DelaySleep();
+
                 // NOTE: Process really doesn't have exited until handle is released
                 benchmarkProcess.WaitForExit();
+
+                // Restore sleep
+                SleepCoverage.RestoreSleep();
 
                 // Benchmark process has exited - clear the running process
                 lock (this.synchLock)
                 {
                     this.benchmarkProcess = null;
                 }
+
+                benchmarkProcess.Dispose();
 
                 // Check if file exists
                 if (File.Exists(resultsFilePath))
@@ -594,6 +596,7 @@ namespace MineMex.Profile
                 if (regKey != null)
                 {
                     string progIdValue = regKey.GetValue("Progid").ToString();
+                    regKey.Close();
                     regKey = Registry.ClassesRoot.OpenSubKey(progIdValue + @"\shell\open\command");
 
                     defaultBrowser = regKey.GetValue(null).ToString().Replace("\"", string.Empty);
