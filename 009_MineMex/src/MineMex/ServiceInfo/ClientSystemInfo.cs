@@ -345,6 +345,7 @@ namespace MineMex.ServiceInfo
                     }
 
                     var memory = deviceKey.GetValue("HardwareInformation.qwMemorySize");
+                    deviceKey.Close();
                     if (memory != null)
                     {
                         // The cast assumes the value is stored as a QWORD; any other type throws,
