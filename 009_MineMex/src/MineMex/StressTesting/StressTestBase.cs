@@ -38,9 +38,6 @@ namespace MineMex.StressTesting
             Contract.Assert(processLibrary != null, "processLibrary must not be null");
             this.processLibrary = processLibrary;
             TestState = StressTestState.None;
-            // Static SystemEvents holds a reference to this instance, so the finalizer below will
-            // not run while the handler is still subscribed.
-            SystemEvents.PowerModeChanged += OnPowerEvent;
         }
 
         ~StressTestBase()
@@ -124,7 +121,10 @@ namespace MineMex.StressTesting
         /// <returns>collected temperatures</returns>
         public List<decimal> GetTemperatures()
         {
-            return temperatureData.ToList();
+            lock (this.temperatureData)
+            {
+                return temperatureData.ToList();
+            }
         }
 
         /// <summary>
@@ -158,6 +158,9 @@ namespace MineMex.StressTesting
             this.startStressTimer();
 
             this.testDuration = duration;
+            // Static SystemEvents holds a reference to this instance while a test runs; RunThread
+            // unsubscribes when the test ends.
+            SystemEvents.PowerModeChanged += OnPowerEvent;
             // Uses a new thread on each Start; the previous thread is not joined here.
             testThread = new Thread(new ThreadStart(this.RunThread));
             testThread.Start();
@@ -271,7 +274,11 @@ namespace MineMex.StressTesting
                         try
                         {
                             decimal temp = this.temperatureReadMethod();
-                            this.temperatureData.Enqueue(temp);
+                            lock (this.temperatureData)
+                            {
+                                this.temperatureData.Enqueue(temp);
+                            }
+
                             Log.LogInformation("CPU Core Temperature: {0}", temp);
 
                             lastTempReadTime = DateTime.Now;
@@ -299,6 +306,7 @@ namespace MineMex.StressTesting
                 if (null != this.currentProcess && false == this.currentProcess.HasExited)
                 {
                     this.currentProcess.Kill();
+                    this.currentProcess.Dispose();
                     this.currentProcess = null;
                 }
             }
@@ -325,6 +333,12 @@ namespace MineMex.StressTesting
                         Log.LogInformation("--------------------------Stress test being killed.---------------------------");
                         this.currentProcess.Kill();
                     }
+
+                    if (null != this.currentProcess)
+                    {
+                        this.currentProcess.Dispose();
+                        this.currentProcess = null;
+                    }
                 }
                 catch (Exception e)
                 {
@@ -334,6 +348,7 @@ namespace MineMex.StressTesting
                 // Test completion hook-in
                 TestCompleted();
                 SleepCoverage.RestoreSleep();
+                SystemEvents.PowerModeChanged -= this.OnPowerEvent;
             }
         }
 
