@@ -53,6 +53,31 @@ namespace XtuTests
         }
 
         [Fact]
+        public void AStartedAgainTestKeepsOnlyItsOwnTemperatures()
+        {
+            var test = new MemoryTest(this.launcher.Object);
+            test.Start(StressTestType.MemoryTest, TimeSpan.FromSeconds(1), () => 41m, null);
+            WaitWhileRunning(test);
+            test.Cancel();
+            test.Start(StressTestType.MemoryTest, TimeSpan.FromSeconds(1), () => 42m, null);
+            WaitWhileRunning(test);
+            test.Cancel();
+            Assert.Equal(StressTestState.Completed, test.TestState);
+            Assert.Equal(new[] { 42m }, test.GetTemperatures());
+        }
+
+        [Fact]
+        public void AThrottleReadThatThrowsFailsTheTest()
+        {
+            var test = new MemoryTest(this.launcher.Object);
+            test.Start(StressTestType.MemoryTest, TimeSpan.FromMinutes(1), null, () => throw new InvalidOperationException("no reading"));
+            WaitWhileRunning(test);
+            test.Cancel();
+            Assert.Equal(StressTestState.Failed, test.TestState);
+            Assert.True(this.launched.Last().WaitForExit(5000));
+        }
+
+        [Fact]
         public void TestLinPacRunsTheFoundProgramAndAMissingProgramFails()
         {
             var linpack = new TestLinPac(this.launcher.Object);

@@ -96,6 +96,7 @@ namespace MineMex.StressTesting
         /// </summary>
         public virtual void Cancel()
         {
+            this.cancelled = true;
             if (this.currentProcess != null)
             {
                 try
@@ -112,7 +113,6 @@ namespace MineMex.StressTesting
                 }
             }
 
-            this.cancelled = true;
             // Joining blocks until the poll loop, which sleeps for up to 888 ms, notices the flag.
             // Throws if Start was never called.
             testThread.Join();
@@ -149,6 +149,7 @@ namespace MineMex.StressTesting
             this.temperatureReadMethod = _temperatureReadMethod;
             this.throttleReadMethod = _throttleReadMethod;
             this.throttleDetected = false;
+            this.temperatureData.Clear();
             TestState = StressTestState.Running;
             cancelled = false;
 
@@ -305,8 +306,7 @@ namespace MineMex.StressTesting
             catch (Exception e)
             {
                 Log.LogError("Exception running stress test:\n" + e);
-                // An unexpected exception is recorded as Completed, not Failed.
-                TestState = StressTestState.Completed;
+                TestState = StressTestState.Failed;
             }
             finally
             {
