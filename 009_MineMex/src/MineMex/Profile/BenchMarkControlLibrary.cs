@@ -218,6 +218,7 @@ namespace MineMex.Profile
             benchMonitorRunning = true;
             this.benchMonitorThread = new Thread(this.UpdateMaxFrequencyHighestTemperature)
             {
+                IsBackground = true
             };
 
             // The monitor thread is started only when the first run actually launched. On failure
@@ -249,7 +250,11 @@ namespace MineMex.Profile
                 benchmarkLibrary.CancelBenchmarkRun();
                 cancelBenchmark = true;
                 benchMonitorRunning = false;
-                this.benchMonitorThread.Join();
+                if (this.benchMonitorThread != null && this.benchMonitorThread.IsAlive)
+                {
+                    this.benchMonitorThread.Join();
+                }
+
                 this.StopBenchEnabled = Visibility.Collapsed;
                 this.RunBenchEnabled = true;
                 this.PercentDone = 0;
@@ -299,8 +304,8 @@ namespace MineMex.Profile
         {
             lock (lockObj)
             {
-                // After this both fields refer to the same object, so the zeroing at the start of
-                // MultipleRun and in ResetBenchMarkData also clears the previous results.
+                // XtuBenchmarkData is a struct, so this copies the previous results; the zeroing at
+                // the start of MultipleRun then leaves them as they were.
                 currentBenchResults = previousBenchResults;
                 benchmarkLibrary.BenchmarkResults = previousBenchResults;
             }
@@ -433,8 +438,8 @@ namespace MineMex.Profile
                         this.PercentDone = 100 / totalIterations * iterationsRun;
                         this.BenchMarkPercentDone(this.PercentDone); // event used to repopulate benchmarking percentage finished
                         iterationsRun += 1;
-                        // The next run is started from inside this completion callback, and its
-                        // result is not checked.
+                        // The next run is started from inside this completion callback; a start
+                        // that fails is reported by UpdateScores.
                         this.UpdateScores();
                     }
                 }
@@ -447,6 +452,10 @@ namespace MineMex.Profile
             {
                 bool result = benchmarkLibrary.StartBenchmarkRun(benchmarkPath);
                 Log.LogInformation("After benchmarkLibrary.StartBenchmarkRun(): Result -> " + result);
+                if (!result)
+                {
+                    this.OnBenchmarkMangerFailed("The benchmark process did not start.");
+                }
 
                 return result;
             }
@@ -469,6 +478,7 @@ namespace MineMex.Profile
                 Log.LogInformation("OnBenchmarkFailed: Bench failed: " + error);
                 cancelBenchmark = true;
                 benchMonitorRunning = false;
+                this.RunBenchEnabled = true;
                 this.StopBenchEnabled = Visibility.Collapsed;
                 // Join is skipped when the thread was never started, because IsAlive is false
                 // then.
