@@ -56,5 +56,23 @@ namespace XtuTests
                 File.Delete(benchmark);
             }
         }
+
+        [Fact]
+        public void AnUploadResponseIsReadInItsXmlFormAsInItsJsonForm()
+        {
+            Type libraryType = typeof(ProfileLibrary).Assembly.GetType("MineMex.Profile.BenchmarkLibrary");
+            object library = libraryType.GetProperty("Instance").GetValue(null);
+            MethodInfo read = libraryType.GetMethod("ProcessUploadResponse", BindingFlags.NonPublic | BindingFlags.Instance);
+            foreach (string response in new[]
+            {
+                "{\"status\":\"SUCCESS\",\"message\":\"Uploaded\",\"url\":\"http://uat.hwbot.org/submission/1\"}",
+                "<response><status>SUCCESS</status><message>Uploaded</message><url>http://uat.hwbot.org/submission/1</url></response>",
+            })
+            {
+                object[] args = { response, null, null, null };
+                Assert.True((bool)read.Invoke(library, args));
+                Assert.Equal(new object[] { "SUCCESS", "Uploaded", new Uri("http://uat.hwbot.org/submission/1") }, args.Skip(1));
+            }
+        }
     }
 }

@@ -340,7 +340,7 @@ namespace MineMex.Profile
                                 // Launch the url in Default browser and display the HWBOT results page
                                 int pid = 0;
                                 var status = this.TryShellExecute(url.AbsoluteUri, string.Empty, true, out pid);
-                                if (!status)
+                                if (status)
                                 {
                                     return HwbotProfileUploadStatus.HWBOT_UPLOAD_SUCCESSFUL;
                                 }
@@ -652,7 +652,15 @@ namespace MineMex.Profile
             {
                 // Use json ReadObject method for deserializing
                 DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(UploadResponse));
-                responseObject = (UploadResponse)serializer.ReadObject(stream);
+                try
+                {
+                    responseObject = (UploadResponse)serializer.ReadObject(stream);
+                }
+                catch (System.Runtime.Serialization.SerializationException)
+                {
+                    // Not JSON: the XML form is read below
+                    responseObject = null;
+                }
             }
 
             if (responseObject != null)
