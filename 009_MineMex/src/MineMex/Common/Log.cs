@@ -158,7 +158,7 @@ namespace MineMex.Common
                     {
                         using (var sw = new StreamWriter(fs))
                         {
-                            File.SetAccessControl(immediateLogFile, new FileSecurity(immediateLogFile, AccessControlSections.Audit));
+                            File.SetAccessControl(immediateLogFile, new FileSecurity(immediateLogFile, AccessControlSections.Access));
                             sw.WriteLine(msg);
                             sw.Flush();
                         }
@@ -351,7 +351,7 @@ namespace MineMex.Common
                     // Only files whose bare name is in dllList are checked, at any depth under the
                     // parent of the executable folder; a failing signature stops the scan at the
                     // first bad file.
-                    if (dllList.Contains(dllPath.Split('\\').LastOrDefault()) && !validateSignature1.CreateLogFile(dllPath))
+                    if (dllList.Contains(dllPath.Split('\\').LastOrDefault(), StringComparer.OrdinalIgnoreCase) && !validateSignature1.CreateLogFile(dllPath))
                     {
                         {
                             System.Windows.MessageBox.Show("XTU signature validation failed. One or more files does not have a valid signature!", "Permission Denied", MessageBoxButton.OK, MessageBoxImage.Error);

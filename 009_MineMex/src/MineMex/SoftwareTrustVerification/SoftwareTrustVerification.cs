@@ -232,7 +232,7 @@ namespace MineMex.SoftwareTrustVerification
         var selectedFiles = Directory.GetFiles(xtuLaunchDirectory, "*.dll", SearchOption.AllDirectories);
         foreach (var fileName in selectedFiles)
         {
-          if (dllList.Contains(fileName.Split('\\').LastOrDefault()))
+          if (dllList.Contains(fileName.Split('\\').LastOrDefault(), StringComparer.OrdinalIgnoreCase))
           {
             if (!target.CreateLogFile(fileName))
             {

@@ -200,7 +200,7 @@ namespace MineMex.StressTesting
                 using (var fileWriter = new StreamWriter(f))
                 {
                     // ACL update for the file
-                    File.SetAccessControl(filePath, new FileSecurity(filePath, AccessControlSections.Audit));
+                    File.SetAccessControl(filePath, new FileSecurity(filePath, AccessControlSections.Access));
 
                     // Data is flushed through to disk, so no need to wait for outside to signal that it is complete.
                     // Disposing/closing file- prepares contents for running
