@@ -67,9 +67,8 @@ namespace MineMex.ServiceInfo
                     _cachedSystemInfo.Add(new ClientSystemInfoItem("Memory", "MemoryDefault Speed" + bank, "Default Speed", (defaultSpeed != "N/A") ? defaultSpeed + " MT/s" : defaultSpeed, string.Empty, bank + 1, 3));
 
                     string capacity = GetSystemInfoProperty(wmiMemoryObjects, "Capacity", bank);
-                    // Convert.ToUInt64 throws on "N/A", and this section is outside the try block,
-                    // so a bank without a Capacity value aborts the whole build.
-                    ulong memoryCapacity = Convert.ToUInt64(capacity);
+                    // A bank without a Capacity value adds nothing to the total and shows "N/A".
+                    ulong memoryCapacity = (capacity != "N/A") ? Convert.ToUInt64(capacity) : 0;
                     totalMemory += memoryCapacity;
                     _cachedSystemInfo.Add(new ClientSystemInfoItem("Memory", "MemoryCapacity" + bank, "Capacity", WmiMemoryFormatter(capacity), string.Empty, bank + 1, 4));
 
@@ -136,9 +135,7 @@ namespace MineMex.ServiceInfo
                     _cachedSystemInfo.Add(new ClientSystemInfoItem("Operating System", "OperatingSystemManufacturer", "Manufacturer", GetSystemInfoProperty(wmiOsObjects, "Manufacturer"), string.Empty, 0, 1));
                     _cachedSystemInfo.Add(new ClientSystemInfoItem("Operating System", "OperatingSystemName", "Name", GetSystemInfoProperty(wmiOsObjects, "Caption"), string.Empty, 0, 2));
                     _cachedSystemInfo.Add(new ClientSystemInfoItem("Operating System", "OperatingSystemVersion", "Version", GetSystemInfoProperty(wmiOsObjects, "Version"), string.Empty, 0, 3));
-                    // This row reuses the Version Id and Order 3, so anything keyed or sorted by
-                    // those fields treats both rows alike.
-                    _cachedSystemInfo.Add(new ClientSystemInfoItem("Operating System", "OperatingSystemVersion", "Build Number", GetSystemInfoProperty(wmiOsObjects, "BuildNumber"), string.Empty, 0, 3));
+                    _cachedSystemInfo.Add(new ClientSystemInfoItem("Operating System", "OperatingSystemBuildNumber", "Build Number", GetSystemInfoProperty(wmiOsObjects, "BuildNumber"), string.Empty, 0, 4));
 
                     string servicePack = GetSystemInfoProperty(wmiOsObjects, "CSDVersion");
                     // "N/A" means the property was null or unreadable, so the Service Pack row is

@@ -8,7 +8,7 @@ namespace MineMex.ServiceInfo
     /// </summary>
     public class DIMMSlot : IDIMMSlot
     {
-        private Dictionary<uint, string> _xmpNames;
+        private Dictionary<uint, string> _xmpNames = new Dictionary<uint, string>();
 
         public DIMMSlot()
         {
