@@ -85,8 +85,8 @@ namespace MineMex
                 bool testSuccessfullyStarted = false;
                 try
                 {
-                    // Replaces any previous test object without cancelling it; only this reference
-                    // is dropped.
+                    // A previous test still running is cancelled before it is replaced.
+                    CancelCharacterization();
                     _cpuTest = new TestLinPac(_processLauncher, testExePath);
                     _cpuTest.Initialize();
                     _cpuTest.Start((StressTestType)testType, duration, null, null);

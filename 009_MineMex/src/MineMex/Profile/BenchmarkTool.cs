@@ -75,6 +75,7 @@ namespace MineMex.Profile
                 catch (System.Exception exception)
                 {
                     Log.LogError(exception, "Access to the path is denied");
+                    benchmarkToolPath = null;
                 }
             }
 

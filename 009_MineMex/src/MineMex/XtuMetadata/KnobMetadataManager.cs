@@ -311,9 +311,7 @@ namespace MineMex.XtuMetadata
             if (!int.TryParse(element.Attribute("initialFormatIndex").Value, out formatIndex))
             {
                 formatIndex = 0;
-                // This logs a different attribute, initialFormat. If that attribute is absent,
-                // this line throws instead of logging.
-                Log.LogWarning("Could not parse {0} from initialFormat attribute. Using 0.", element.Attribute("initialFormat").Value);
+                Log.LogWarning("Could not parse {0} from initialFormatIndex attribute. Using 0.", element.Attribute("initialFormatIndex").Value);
             }
 
             int initialCategoryOrder;
