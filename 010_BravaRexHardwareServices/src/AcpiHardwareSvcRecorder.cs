@@ -192,6 +192,7 @@ namespace BravaRex.HardwareServices
             {
                 hardwareService.GetSmiPhysicalAddress(out errorCode, out physicaladdress);
                 record.ReturnValue = BitConverter.GetBytes(physicaladdress);
+                record.ErrorCode = errorCode;
             }
             catch (DriverAccessException e)
             {
@@ -252,6 +253,13 @@ namespace BravaRex.HardwareServices
             {
                 returnValue = hardwareService.Write(implementationType, value, out errorCode);
                 record.ReturnValue = BitConverter.GetBytes(returnValue);
+                record.ErrorCode = errorCode;
+            }
+            catch (DriverAccessException e)
+            {
+                record.StatusCode = e.StatusCode;
+                record.ExceptionThrown = e;
+                throw;
             }
             catch (Exception e)
             {
