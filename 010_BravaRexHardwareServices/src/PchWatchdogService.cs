@@ -64,9 +64,10 @@ namespace BravaRex.HardwareServices
 
         public void Lock()
         {
-            // This does not take synchLock. If the acquire fails, the key is still set to 0, so
-            // later operations treat 0 as a held outer lock.
-            this.AcquireLock(out key);
+            lock (synchLock)
+            {
+                this.AcquireLock(out key);
+            }
         }
 
         public void Ping()
@@ -84,8 +85,7 @@ namespace BravaRex.HardwareServices
             lock (synchLock)
             {
                 bool outerLock = key.HasValue;
-                // If the key cannot be acquired, the method returns without doing anything or
-                // raising an error.
+                // If the key cannot be acquired, DriverAccessException is thrown.
                 if (outerLock || this.AcquireLock(out key))
                 {
                     var info = new IccWdtReloadAndStartStruct
@@ -116,6 +116,10 @@ namespace BravaRex.HardwareServices
                             key = null;
                         }
                     }
+                }
+                else
+                {
+                    throw new DriverAccessException("The watchdog lock could not be acquired");
                 }
             }
         }
@@ -153,6 +157,10 @@ namespace BravaRex.HardwareServices
                         }
                     }
                 }
+                else
+                {
+                    throw new DriverAccessException("The watchdog lock could not be acquired");
+                }
             }
         }
 
@@ -181,6 +189,10 @@ namespace BravaRex.HardwareServices
                             key = null;
                         }
                     }
+                }
+                else
+                {
+                    throw new DriverAccessException("The watchdog lock could not be acquired");
                 }
             }
         }
@@ -298,15 +310,15 @@ namespace BravaRex.HardwareServices
 
         private bool AcquireLock(out ulong? retKey)
         {
-            // The key is set to 0 before the call, so callers always receive a value even when the
-            // acquire fails.
-            retKey = 0;
+            // The key is given only when the acquire succeeds, so a failed acquire leaves no key
+            // that later operations would take for a held outer lock.
+            retKey = null;
 
             try
             {
                 ulong lockKey;
                 var ret = (driver.DeviceIoControl(iccWdtAcquireWdt, out lockKey) == 0);
-                retKey = lockKey;
+                retKey = ret ? lockKey : (ulong?)null;
                 return ret;
             }
             catch
