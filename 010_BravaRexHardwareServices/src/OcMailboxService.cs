@@ -212,9 +212,8 @@ namespace BravaRex.HardwareServices
         {
             MailboxResponse response = default(MailboxResponse);
             string readOrWrite = isReadOnly ? "Read" : "Write";
-            // The data is shown for reads and "N/A" for writes, even though reads always pass 0
-            // and writes carry real data.
-            string logValue = isReadOnly ? string.Format("0x{0:X}", data) : "N/A";
+            // The data is shown for writes and "N/A" for reads, which carry none.
+            string logValue = isReadOnly ? "N/A" : string.Format("0x{0:X}", data);
 
             // Workaround for AVXYRATIO
             if (!isReadOnly && command == (byte)MailboxCommand.WriteRatioOffset)
@@ -324,16 +323,16 @@ namespace BravaRex.HardwareServices
                     ulong readValue = this.msrService.ReadRawMsr(OcMailBoxAddress);
 
                     // Completion code is bits 32-39 and data is the low 32 bits of the register
-                    // read back.
+                    // read back; the data is kept only when the command completed.
                     response.CompletionCode = (uint)((readValue >> 32) & 0xFF);
-                    response.Data = (uint)readValue;
+                    response.Data = response.CompletionCode == 0 ? (uint)readValue : 0;
                     Log.LogInformation("Completion code = " + response.CompletionCode);
                     Log.LogInformation("Data received = " + response.Data.ToString("X"));
 
                     if (response.CompletionCode != 0)
                     {
                         // A nonzero code is thrown and then swallowed by the catch below, which
-                        // only logs; the response, with this code, is still returned.
+                        // only logs; the response, with this code and data 0, is still returned.
                         throw new DriverAccessException("OC_MAILBOX write did not complete successfully");
                     }
                 }
@@ -354,8 +353,8 @@ namespace BravaRex.HardwareServices
         /// <returns>True if mailbox is ready, false if timeout</returns>
         private bool PollReadyBusyBit()
         {
-            // Polling does at most 1 + ReadyBusyMaxPollCount = 6 reads, back to back with no
-            // sleep; the timeout and sleep constants are not used here.
+            // Polling does at most 1 + ReadyBusyMaxPollCount = 6 reads, with a sleep of
+            // ReadyBusyPollThreadSleepDuration before each re-read.
             ulong readValue = 0;
 
             // Read until ready busy bit goes low to indicate run busy service for OC mailbox is done
@@ -369,6 +368,7 @@ namespace BravaRex.HardwareServices
 
                 for (int pollCount = 0; this.readyBusyBit == ReadBusyBit.Busy && pollCount < ReadyBusyMaxPollCount; pollCount++)
                 {
+                    System.Threading.Thread.Sleep(ReadyBusyPollThreadSleepDuration);
                     // Read the busy bit from the mailbox MSR
                     readValue = this.msrService.ReadRawMsr(OcMailBoxAddress);
                     readValue = (readValue >> 63) & 1;
