@@ -96,21 +96,29 @@ namespace BravaRex.HardwareServices
             using (var stream = new StreamWriter(smiFilePath, false))
             {
                 // Audit settings read from the file are written back to it while the writer holds
-                // it open.
-                System.IO.File.SetAccessControl
-                (
-                    smiFilePath,
-                    new FileSecurity(smiFilePath, AccessControlSections.Audit)
-                );
+                // it open. Without the security privilege, or under Mono, they cannot be read; the
+                // file has then already been emptied, so the values are written all the same.
+                try
+                {
+                    System.IO.File.SetAccessControl
+                    (
+                        smiFilePath,
+                        new FileSecurity(smiFilePath, AccessControlSections.Audit)
+                    );
+                }
+                catch (Exception e)
+                {
+                    Log.LogWarning(e);
+                }
 
                 stream.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\" ?>");
                 stream.WriteLine("<ActiveValues>");
 
                 var writeParsed = SmiHardwareSerialization.FromReadValues(writeBuffer);
 
-                // The in-memory list is never updated, so ReadValues keeps returning what was
-                // loaded at construction, not what was written here.
-                foreach (var currentwrite in writeParsed.Concat(activeValues.Where(v => writeParsed.Count(u => u.ControlId == v.ControlId) == 0)))
+                // The in-memory list takes what is written, so ReadValues returns it.
+                activeValues = writeParsed.Concat(activeValues.Where(v => writeParsed.Count(u => u.ControlId == v.ControlId) == 0)).ToList();
+                foreach (var currentwrite in activeValues)
                 {
                     stream.WriteLine(string.Format("<Entry ControlId=\"{0}\" SettingValue=\"{1}\" />",
                         currentwrite.ControlId, Convert.ToString(currentwrite.SettingValue, 16)));
