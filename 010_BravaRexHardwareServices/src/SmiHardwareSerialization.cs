@@ -81,7 +81,7 @@ namespace BravaRex.HardwareServices
         /// <returns>Byte array of SMI values wrapped with the header.</returns>
         public static byte[] ToReadValues(IEnumerable<SmiSettingEntry> biosEntries)
         {
-            SmiSettingsHeader smiHeader = new SmiSettingsHeader();
+            SmiSettingsHeader smiHeader = GetBiosSettingHeader();
             return ToReadValues(smiHeader, biosEntries);
         }
 

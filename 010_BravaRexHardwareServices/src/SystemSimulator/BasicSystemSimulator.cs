@@ -62,9 +62,7 @@ namespace BravaRex.HardwareServices.SystemSimulator
         {
             get
             {
-                // Unlike IsiGfxPresent, this throws when no [PLATFORMDETECT] section has been
-                // loaded.
-                return platformDetectItems.Count > 0 && platformDetectItems[0].IsGt4Enable;
+                return (platformDetectItems != null) && (platformDetectItems.Count > 0) && (platformDetectItems[0].IsGt4Enable);
             }
         }
 
@@ -390,10 +388,9 @@ namespace BravaRex.HardwareServices.SystemSimulator
 
         public uint WriteMchBarOffset(MchBarOffset offset, uint value, uint dataWidthInBytes)
         {
-            // The width is used as a bit shift even though it is named in bytes: a width of 4
-            // gives the mask 0xF, not 0xFFFFFFFF. A shift of 32 wraps to 0 in C#, which makes the
-            // mask 0.
-            var dataMask = ~(uint.MaxValue << (int)dataWidthInBytes);
+            // The width is in bytes: a width of 4 gives the mask 0xFFFFFFFF, 2 gives 0xFFFF. The
+            // shift is done on ulong, since a shift of 32 on uint would wrap to 0.
+            var dataMask = (uint)~(ulong.MaxValue << (int)(dataWidthInBytes * 8));
             mchBarDataItems.First(v => v.OffsetId == (uint)offset).DataValue = value & dataMask;
             return 0;
         }
