@@ -64,8 +64,8 @@ namespace BravaRex.HardwareServices
         /// </summary>
         private const uint BclkMultiplier = 100000;
         /// <summary>
-        /// Step used only to build the list that requested frequencies are snapped to; it is finer
-        /// than BclkMultiplier, so that list holds more entries than the one returned to callers.
+        /// Step used only with the proxy, to build the list that requested frequencies are snapped
+        /// to; it is finer than BclkMultiplier.
         /// </summary>
         private const uint PlatformBclkMultiplier = 20833;
 
@@ -150,26 +150,24 @@ namespace BravaRex.HardwareServices
                         nextFrequency = clockRanges.FrequencyMin + BclkMultiplier;
                     }
 
-                    if ((clockManipulations != null) && (clockRanges.SscChangeAllowed > 0)) //If MetaData IccProxy and SscChangeAllowed
-                    {
-                        // This half-step entry comes before FrequencyMin, so the list is not
-                        // ascending when it is present.
-                        frequencies.Add(clockRanges.FrequencyMin + 500000); //then 100.5Mhz will be support.
-                    }
-
                     Log_icc_status(result, "ClockManipulations[METADATA].IccLibGetNextFrequency");
 
-                    // Without the half-step entry, index 0 is always FrequencyMin, which the loop
-                    // uses to skip the first value.
+                    // FrequencyMin comes first, then the half-step entry when it is present; the
+                    // loop adds only steps above the last entry, so the list stays ascending.
                     frequencies.Add(clockRanges.FrequencyMin); // We always use FrequencyMin for 100MHz.
+
+                    if ((clockManipulations != null) && (clockRanges.SscChangeAllowed > 0)) //If MetaData IccProxy and SscChangeAllowed
+                    {
+                        frequencies.Add(clockRanges.FrequencyMin + 500000); //then 100.5Mhz will be support.
+                    }
                     //Iterate finding all frequencies between min and max.
                     while (result == _ICC_LIB_STATUS.ICC_LIB_STATUS_SUCCESS && nextFrequency <= clockRanges.FrequencyMax)
                     {
                         //Starting the loop with the first next frequency other than the min
                         //Because we add the min in advance.
-                        if (nextFrequency > frequencies[0])
+                        if (nextFrequency > frequencies[frequencies.Count - 1])
                         {
-                            // When the half-step entry sits at index 0, any step not above it is
+                            // When the half-step entry is present, any step not above it is
                             // skipped.
                             frequencies.Add(nextFrequency);
                         }
@@ -275,6 +273,12 @@ namespace BravaRex.HardwareServices
             // Reads the current settings, snaps the request to a supported frequency and writes
             // them back, first through the standard call and then through the extended call.
             _ICC_CLOCK_SETTINGS clockSettings = new _ICC_CLOCK_SETTINGS();
+            if (platformfrequencyList.Count == 0)
+            {
+                // The requested frequency is snapped to the list that GetClockFrequencies fills.
+                GetClockFrequencies(clockId);
+            }
+
             // Starts as unsupported so that, if the proxy call throws, control falls into the
             // extended branch below.
             _ICC_LIB_STATUS result = _ICC_LIB_STATUS.ICC_LIB_STATUS_DATA_NOT_AVAILABLE;
@@ -297,8 +301,6 @@ namespace BravaRex.HardwareServices
             if (result == _ICC_LIB_STATUS.ICC_LIB_STATUS_SUCCESS)
             {
 
-                // Requires the platform list to be filled by GetClockFrequencies first; an empty
-                // list, or a request below every entry, makes the index -1 and the lookup throws.
                 clockSettings.Frequency = (uint)UpdateClosestFrequency(frequency);
 
                 try
@@ -428,10 +430,9 @@ namespace BravaRex.HardwareServices
         private ulong UpdateClosestFrequency(ulong frequency)
         {
             // Picks the last entry not above the request, so a 510 request with entries 500 and
-            // 600 gives 500; with the half-step entry at the front, order affects which entry is
-            // chosen.
+            // 600 gives 500; a request below every entry gives the first, lowest, entry.
             int closestFrequencyIndex = platformfrequencyList.FindLastIndex(item => item <= frequency);
-            return platformfrequencyList[closestFrequencyIndex];
+            return platformfrequencyList[Math.Max(closestFrequencyIndex, 0)];
         }
 
         private void UpdatePlatformFrequencyList(_ICC_CLOCK_RANGES range)
@@ -445,21 +446,21 @@ namespace BravaRex.HardwareServices
             }
             uint nextFrequency = 0;
 
+            platformfrequencyList.Add(range.FrequencyMin); // We always use FrequencyMin for 100MhZ.
             if ((clockManipulations != null) && (range.SscChangeAllowed > 0)) //If MetaData IccProxy and SscChangeAllowed
             {
-                // When the half-step entry is added, FrequencyMin itself is left out of this list.
+                // The half-step entry follows FrequencyMin, as in the list GetClockFrequencies
+                // returns.
                 platformfrequencyList.Add(range.FrequencyMin + 500000); //then 100.5Mhz will be support.
             }
-            else
-            {
-                platformfrequencyList.Add(range.FrequencyMin); // We always use FrequencyMin for 100MhZ.
-            }
-            // The first step is BclkMultiplier, and every step after it is PlatformBclkMultiplier.
+            // The first step is BclkMultiplier; without the proxy every step is BclkMultiplier, as
+            // in the list GetClockFrequencies returns, and with it every later step is
+            // PlatformBclkMultiplier.
             nextFrequency = range.FrequencyMin + BclkMultiplier; // 200MHz = 100MHz + 100MHz
 
             while (nextFrequency <= range.FrequencyMax)
             {
-                if (nextFrequency > platformfrequencyList[0])
+                if (nextFrequency > platformfrequencyList[platformfrequencyList.Count - 1])
                 {
                     platformfrequencyList.Add(nextFrequency);
                 }
@@ -473,7 +474,7 @@ namespace BravaRex.HardwareServices
 
                 // Unless max lands exactly on a step, the loop ends through the while condition
                 // with max itself left out.
-                nextFrequency += PlatformBclkMultiplier;
+                nextFrequency += clockManipulations == null ? BclkMultiplier : PlatformBclkMultiplier;
             }
         }
     }
