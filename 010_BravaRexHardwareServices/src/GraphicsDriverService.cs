@@ -35,12 +35,13 @@ namespace BravaRex.HardwareServices
                     while (waitHandle.WaitOne())
                     {
                         Log.LogInformation("Received graphics driver reset event signal");
+                        // A manual-reset event stays signaled until it is cleared, so without this
+                        // line WaitOne would return at once and the loop would spin. It is cleared
+                        // before the handlers run, so a signal raised while they run is kept.
+                        waitHandle.Reset();
                         // Reset defaults to an empty delegate, so raising it never needs a null
                         // check.
                         Reset(this, EventArgs.Empty);
-                        // A manual-reset event stays signaled until it is cleared, so without this
-                        // line WaitOne would return at once and the loop would spin.
-                        waitHandle.Reset();
                     }
                 }
             }

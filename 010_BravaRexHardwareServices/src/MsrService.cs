@@ -94,11 +94,11 @@ namespace BravaRex.HardwareServices
                         {
                             uint controlCode = DriverHelpers.CreateCode(MsrService.VersionIoctl);
                             long ptrResult = 0;
-                            long ntStatus = 0;
+                            long ntStatus = -1;
                             try
                             {
-                                // An exception here is only logged; ntStatus stays 0 and ptrResult
-                                // stays 0 in that case.
+                                // An exception here is only logged; ntStatus then stays nonzero, so
+                                // no version is cached and a later read tries again.
                                 ntStatus = this.biosDriver.DeviceIoControl(controlCode, out ptrResult);
                             }
                             catch (Exception e)

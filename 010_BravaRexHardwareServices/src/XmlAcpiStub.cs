@@ -86,12 +86,11 @@ namespace BravaRex.HardwareServices
                         DisplayValue = Convert.ToInt32(v.Attribute("displayVal").Value)
                     });
 
-                    // The control is added before the dictionaries. If a duplicate id or a missing
-                    // value attribute throws on the later lines, the control stays in the list
-                    // without matching entries.
-                    controlInfo.Add(info);
+                    // The control is added after the dictionaries, so a duplicate id or a missing
+                    // value attribute, which throw there, leave it out of the list.
                     discreteValues.Add(id, subvalues.ToArray());
                     controlValues.Add(id, Convert.ToUInt32(controlElement.Attribute("value").Value));
+                    controlInfo.Add(info);
                 }
                 catch (Exception e)
                 {
