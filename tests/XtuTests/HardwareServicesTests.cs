@@ -1,11 +1,13 @@
 namespace XtuTests
 {
     using System;
+    using System.Diagnostics;
     using System.IO;
     using System.Linq;
     using BravaRex.Common;
     using BravaRex.HardwareServices;
     using BravaRex.HardwareServices.SystemSimulator;
+    using Moq;
     using PlatformDetection;
     using Xunit;
 
@@ -87,6 +89,89 @@ namespace XtuTests
         }
 
         [Fact]
+        public void TheAcpiRecorderKeepsTheErrorCodesOfWritesAndAddressQueries()
+        {
+            var acpi = new Mock<IAcpiHardwareService>();
+            uint error = 7, address = 0x1000;
+            acpi.Setup(a => a.Write(1, 2, out error)).Returns(7U);
+            acpi.Setup(a => a.GetSmiPhysicalAddress(out error, out address));
+            var recorder = new AcpiHardwareSvcRecorder(acpi.Object);
+
+            recorder.Write(1, 2, out error);
+            recorder.GetSmiPhysicalAddress(out error, out address);
+
+            Assert.Equal(new uint[] { 7, 7 }, recorder.AcpiHardwareRecord.Select(r => r.ErrorCode));
+        }
+
+        [Fact]
+        public void SmiValuesCarryTheDefaultHeader()
+        {
+            var header = StructSerializer.RawDeserialize<SmiSettingsHeader>(SmiHardwareSerialization.ToReadValues(new SmiSettingEntry[0]), 0);
+            Assert.Equal(SmiHardwareSerialization.GetBiosSettingHeader().Signature, header.Signature);
+            Assert.Equal(2, header.MajorRevision);
+        }
+
+        [Fact]
+        public void TheXmlSmiStubKeepsWrittenValuesInItsFileAndInMemory()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "<ActiveValues><Entry ControlId=\"19\" SettingValue=\"2\" /></ActiveValues>");
+            var stub = new XmlSmiStub(file);
+
+            stub.WriteValues(SmiHardwareSerialization.ToReadValues(new[] { new SmiSettingEntry { ControlId = 20, SettingValue = 3 } }));
+
+            Assert.Equal(3U, SmiHardwareSerialization.FromReadValues(stub.ReadValues()).Single(e => e.ControlId == 20).SettingValue);
+            Assert.Equal(new uint[] { 20, 19 }, SmiHardwareSerialization.FromReadValues(new XmlSmiStub(file).ReadValues()).Select(e => e.ControlId));
+        }
+
+        [Fact]
+        public void AWatchdogLockThatCouldNotBeAcquiredIsNotKept()
+        {
+            var driver = new Mock<IDriverWrapper>();
+            ulong key = 7;
+            int acquires = 0;
+            driver.Setup(d => d.DeviceIoControl(It.IsAny<uint>(), out key)).Returns(() => acquires++ == 0 ? 1L : 0L);
+            var watchdog = new PchWatchdogService(driver.Object);
+
+            Assert.False(watchdog.IsRunning);
+            watchdog.Stop();
+
+            Assert.Equal(2, acquires);
+        }
+
+        [Fact]
+        public void AWatchdogStopWhoseLockFailsReportsIt()
+        {
+            var driver = new Mock<IDriverWrapper>();
+            ulong key;
+            driver.Setup(d => d.DeviceIoControl(It.IsAny<uint>(), out key)).Throws(new DriverAccessException("busy"));
+
+            Assert.Throws<DriverAccessException>(() => new PchWatchdogService(driver.Object).Stop());
+        }
+
+        [Fact]
+        public void AMailboxReadThatFailsGivesNoData()
+        {
+            var msr = new Mock<IMsrService>();
+            msr.Setup(m => m.ReadRawMsr(0x150)).Returns(0x0000000100001234UL);
+            var mailbox = new OcMailboxService(null, msr.Object);
+
+            Assert.Equal(0U, mailbox.ReadMailbox(0x1A, 0, 0));
+            Assert.Equal(1U, mailbox.ReadMailboxForCompletionCode(0x1A, 0, 0));
+        }
+
+        [Fact]
+        public void TheMailboxWaitsForACommandThatRunsAFewMilliseconds()
+        {
+            var msr = new Mock<IMsrService>();
+            var busy = new Stopwatch();
+            msr.Setup(m => m.WriteRawMsr(0x150, It.IsAny<ulong>())).Callback(() => busy.Start()).Returns(0U);
+            msr.Setup(m => m.ReadRawMsr(0x150)).Returns(() => busy.IsRunning && busy.ElapsedMilliseconds < 3 ? 1UL << 63 : 0x1234UL);
+
+            Assert.Equal(0x1234U, new OcMailboxService(null, msr.Object).ReadMailbox(0x1A, 0, 0));
+        }
+
+        [Fact]
         public void WithoutAFileTheNullAndStubServicesAreRegistered()
         {
             ServicesUnityInitializer.Initialize(false, null);
@@ -115,6 +200,25 @@ namespace XtuTests
             Assert.Equal(0xFFU, simulator.WriteMailbox(1, (byte)MailboxCommand.WriteRatioOffset, 5, 0));
             simulator.GetSupportedDiscreteValues(99, out uint error, out byte[] buffer);
             Assert.Equal(1U, error);
+        }
+
+        [Fact]
+        public void TheSimulatorWritesAnMchBarOffsetOfFourBytesWhole()
+        {
+            var simulator = new BasicSystemSimulator();
+            simulator.SelfTest();
+
+            simulator.WriteMchBarOffset(MchBarOffset.MemoryFrequency, 0x1234, 4);
+            Assert.Equal(0x1234U, simulator.ReadMchBarOffset(MchBarOffset.MemoryFrequency, 4));
+        }
+
+        [Fact]
+        public void WithoutAPlatformSectionTheSimulatorHasNoGt4()
+        {
+            var simulator = new BasicSystemSimulator();
+            simulator.Load("[MCHBAROFFSET]" + Environment.NewLine + "OffsetId,DataValue" + Environment.NewLine + "1,8");
+
+            Assert.False(simulator.IsGt4Enable);
         }
     }
 }
