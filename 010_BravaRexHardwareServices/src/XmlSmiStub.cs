@@ -96,8 +96,8 @@ namespace BravaRex.HardwareServices
             using (var stream = new StreamWriter(smiFilePath, false))
             {
                 // Audit settings read from the file are written back to it while the writer holds
-                // it open. Without the security privilege, or under Mono, they cannot be read; the
-                // file has then already been emptied, so the values are written all the same.
+                // it open. Where they cannot be read (without the security privilege, or under
+                // Mono), the values are written all the same, since the file is already emptied.
                 try
                 {
                     System.IO.File.SetAccessControl
