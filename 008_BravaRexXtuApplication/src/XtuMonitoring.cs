@@ -114,7 +114,10 @@ namespace BravaRex.XtuApplication
         {
             get
             {
-                return this.curValues;
+                lock (this.curValues)
+                {
+                    return new Dictionary<uint, decimal>(this.curValues);
+                }
             }
         }
 
@@ -234,7 +237,6 @@ namespace BravaRex.XtuApplication
                         // Clears any signal left from a previous Stop so the new thread does not
                         // exit on its first wait.
                         this.monitorRunEvent.Reset();
-                        this.runThread = new Thread(this.Run);
 
                         Log.LogImportant("XtuMonitoring -> Starting monitoring access devices");
                         // Hardware services are started before the thread so their monitors can be
@@ -245,6 +247,7 @@ namespace BravaRex.XtuApplication
                         }
 
                         Log.LogInformation("XtuMonitoring -> Starting monitoring thread");
+                        this.runThread = new Thread(this.Run);
                         this.runThread.Start();
 
                         if (this.XtuMonitorReset != null && !this.suspended)
@@ -314,8 +317,12 @@ namespace BravaRex.XtuApplication
             {
                 if (disposing)
                 {
-                    // Only the managed wait handle is closed here; the finalizer path has nothing
-                    // of its own to release.
+                    // The monitoring thread is stopped before its wait handle is closed, and the
+                    // notifier no longer restarts it; the finalizer path has nothing of its own
+                    // to release.
+                    this.serviceStateNotifier.OnSystemEnteringSuspend -= this.OnSystemEnteringSuspend;
+                    this.serviceStateNotifier.OnSystemResumingFromSuspend -= this.OnSystemResumingFromSuspend;
+                    this.Stop();
                     this.monitorRunEvent.Close();
                 }
 
@@ -413,10 +420,12 @@ namespace BravaRex.XtuApplication
                                     }
                                 }
 
-                                // This dictionary is written on the monitoring thread without the
-                                // lock and returned directly by CurrentValues, so readers see
-                                // entries change while monitoring runs.
-                                this.curValues[current.MonitorId] = value;
+                                // This dictionary is written on the monitoring thread under its
+                                // own lock, and CurrentValues returns a copy taken under it.
+                                lock (this.curValues)
+                                {
+                                    this.curValues[current.MonitorId] = value;
+                                }
                             }
                         }
                     }

@@ -9,7 +9,11 @@ namespace XtuTests
     using BravaRex.Common;
     using BravaRex.Core;
     using BravaRex.Core.Server;
+    using BravaRex.HardwareAccess;
+    using BravaRex.HardwareAccessInterfaces;
     using BravaRex.HardwareServices;
+    using BravaRex.XtuApplication;
+    using Moq;
     using Xunit;
 
     /// <summary>
@@ -167,6 +171,42 @@ namespace XtuTests
         }
 
         [Fact]
+        public void TheCurrentValuesCanBeReadWhileMonitoringRuns()
+        {
+            using (var server = DirectServer())
+            {
+                server.Monitoring.Start(1);
+                IMonitoring monitoring = IoC.Resolve<IMonitoring>();
+                var values = new List<KeyValuePair<uint, decimal>>();
+                for (var watch = System.Diagnostics.Stopwatch.StartNew(); watch.ElapsedMilliseconds < 3000;)
+                {
+                    values = monitoring.CurrentValues.Where(v => v.Value >= 0).ToList();
+                }
+
+                Assert.Contains(values, v => v.Key == 15);
+                server.Monitoring.Stop(1);
+            }
+        }
+
+        [Fact]
+        public void AMonitorServiceThatFailsToStartLeavesMonitoringStoppedAndDisposeStopsIt()
+        {
+            var service = new Mock<IHardwareMonitorAccess>();
+            service.Setup(s => s.AvailableMonitors).Returns(new HardwareMonitorData[0]);
+            service.SetupSequence(s => s.StartMonitors()).Throws(new InvalidOperationException()).Pass();
+            var monitoring = new XtuMonitoring(new Mock<IServiceStateNotification>().Object, new Mock<ITuning>().Object);
+            monitoring.Initialize(new[] { service.Object });
+
+            monitoring.Start();
+            Assert.False(monitoring.IsRunning);
+
+            monitoring.Start();
+            Assert.True(monitoring.IsRunning);
+            monitoring.Dispose();
+            Assert.False(monitoring.IsRunning);
+        }
+
+        [Fact]
         public void AGraphicsDriverResetRestoresTheGraphicsControls()
         {
             using (var server = DirectServer())
@@ -182,5 +222,6 @@ namespace XtuTests
                 }
             }
         }
+
     }
 }
