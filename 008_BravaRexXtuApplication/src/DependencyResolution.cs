@@ -921,7 +921,7 @@ namespace BravaRex.XtuApplication
                     // control, keyed on that target's own reboot flag.
                     if (modeControl != null && !(modeControl.RebootRequired) && (platformInfo.OverclockingIsEnabled ==false))
                     {
-                      SetDisabledDefault(tuningState, item.Target);
+                      SetDisabledDefault(tuningState, item.Mode);
                     }
                 }
             }
@@ -1365,7 +1365,7 @@ namespace BravaRex.XtuApplication
             uint lowestProposed = 0;
 
             // If specify frequency ranges is enabled, disable range check.
-            if (pointerSpecifyFrequencyRanges != null && pointerSpecifyFrequencyRanges.Enabled == true)
+            if (pointerSpecifyFrequencyRanges != null && pointerSpecifyFrequencyRanges.Proposed.Equals(EnabledValue))
             {
                 return;
             }
@@ -1679,9 +1679,9 @@ namespace BravaRex.XtuApplication
                 }
                 else
                 {
-                    // The whole rule stops at the first proposal that is not a voltage override,
-                    // target or mode control. Any voltage proposals after it are not linked.
-                    return;
+                    // A proposal that is not a voltage override, target or mode control is
+                    // skipped; the voltage proposals after it are still linked.
+                    continue;
                 }
             }
         }
@@ -1749,7 +1749,7 @@ namespace BravaRex.XtuApplication
             foreach (uint item in voltageControlArray)
             {
                 ProposableTuningControl tuningControl = tuningState.FirstOrDefault(v => v.ControlId == item);
-                if (tuningControl != null)
+                if (tuningControl != null && dictionary.FirstOrDefault(v => v.Key == GetControlMailboxDomain(item)).Value == proposal_existingValue)
                 {
                     // Record the largest proposed value in the current control array
                     largestValue = Math.Max(largestValue, tuningControl.Proposed);
@@ -1767,7 +1767,7 @@ namespace BravaRex.XtuApplication
                 foreach (uint item in voltageControlArray)
                 {
                     ProposableTuningControl tuningControl = tuningState.FirstOrDefault(v => v.ControlId == item);
-                    if (tuningControl != null)
+                    if (tuningControl != null && dictionary.FirstOrDefault(v => v.Key == GetControlMailboxDomain(item)).Value == proposal_existingValue)
                     {
                         tuningControl.Proposed = largestValue;
                     }

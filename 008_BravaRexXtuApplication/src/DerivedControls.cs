@@ -258,7 +258,7 @@ namespace BravaRex.XtuApplication
                 {
                     xmpProposed = true;
                     //Check that the profile holds both memory ratio controls
-                    xmpFrequencyAvailable = xmpAccess.Profile1Values.Any(v => v.ControlId == 73)
+                    xmpFrequencyAvailable = xmpAccess?.Profile1Values != null && xmpAccess.Profile1Values.Any(v => v.ControlId == 73)
                         && xmpAccess.Profile1Values.Any(v => v.ControlId == 19);
                     return;
                 }
@@ -266,7 +266,7 @@ namespace BravaRex.XtuApplication
                 {
                     xmpProposed = true;
                     //Check that the profile holds both memory ratio controls
-                    xmpFrequencyAvailable = xmpAccess.Profile2Values.Any(v => v.ControlId == 73)
+                    xmpFrequencyAvailable = xmpAccess?.Profile2Values != null && xmpAccess.Profile2Values.Any(v => v.ControlId == 73)
                         && xmpAccess.Profile2Values.Any(v => v.ControlId == 19);
                     return;
                 }

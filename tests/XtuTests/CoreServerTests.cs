@@ -125,6 +125,58 @@ namespace XtuTests
         }
 
         [Fact]
+        public void WithFrequencyRangesOffARaisedRatioLiftsTheRatioOfFewerActiveCores()
+        {
+            ProposableTuningControl[] ratios = { Control(ControlIdHelper.CoreMaxTurboRatio[0], 40), Control(ControlIdHelper.CoreMaxTurboRatio[1], 40) };
+            ratios[1].Proposed = 45;
+
+            Resolve(ProcessorFamily.Processor, true, ratios.Append(Control((uint)TuningControlId.EnableSpecifyFrequencyRanges, 0)), ratios[1]);
+
+            Assert.Equal(45, ratios[0].Proposed);
+        }
+
+        [Fact]
+        public void WithoutOverclockingAVoltageTargetGoesBackToItsDefaultAndIsLocked()
+        {
+            var target = Control((uint)TuningControlId.CoreVoltageTarget, 1.2m);
+            target.Default = 1;
+
+            Resolve(ProcessorFamily.HaswellProcessor, false, new[] { target });
+
+            Assert.Equal(new object[] { 1m, false }, new object[] { target.Proposed, target.Enabled });
+        }
+
+        [Fact]
+        public void AVoltageProposalReachesTheControlsOnItsVoltageRegulatorOnly()
+        {
+            var core = Control((uint)TuningControlId.CoreVoltageTarget, 1);
+            var ring = Control((uint)TuningControlId.RingVoltageTarget, 1);
+            var agent = Control((uint)TuningControlId.SystemAgentVoltageTarget, 1.2m);
+            core.Proposed = 1.1m;
+
+            // A proposal that is no voltage control comes first; the system agent has its own regulator.
+            Resolve(ProcessorFamily.BroadwellProcessor, true, new[] { core, ring, agent, Control(47, 60) }, Control(47, 60), core);
+            Assert.Equal(new[] { 1.1m, 1.2m }, new[] { ring.Proposed, agent.Proposed });
+
+            core.Proposed = ring.Proposed = 1;
+            Resolve(ProcessorFamily.BroadwellProcessor, true, new[] { core, ring, agent }, core);
+            Assert.Equal(new[] { 1m, 1m, 1.2m }, new[] { core.Proposed, ring.Proposed, agent.Proposed });
+        }
+
+        [Fact]
+        public void APendingXmpProfileWithoutXmpDataKeepsTheActiveMemoryFrequency()
+        {
+            var xmp = Control(64, 0);
+            xmp.Proposed = 2;
+            var platform = new Mock<IPlatformInformation>();
+            platform.Setup(p => p.ProcessorFamily).Returns(ProcessorFamily.Processor);
+
+            var frequency = new DerivedControls().UpdateDerivedControls(new[] { Control(1, 1), Control(19, 10), xmp }, null, platform.Object).Single(c => c.ControlId == 0xD0000001);
+
+            Assert.Equal(frequency.Active, frequency.Proposed);
+        }
+
+        [Fact]
         public void AppliedValuesReachTheSimulatorAndAForcedApplyReboots()
         {
             using (var server = DirectServer())
@@ -223,5 +275,26 @@ namespace XtuTests
             }
         }
 
+        private static ProposableTuningControl Control(uint id, decimal value)
+        {
+            return new ProposableTuningControl { ControlId = id, Active = value, Proposed = value, Default = value, AtBoot = value, Settable = true, SupportedValues = Enumerable.Range(30, 30).Select(v => (decimal)v).ToList() };
+        }
+
+        private static void Resolve(ProcessorFamily family, bool overclocking, IEnumerable<ProposableTuningControl> state, params ProposableTuningControl[] proposed)
+        {
+            var platform = new Mock<IPlatformInformation>();
+            platform.Setup(p => p.ProcessorFamily).Returns(family);
+            platform.Setup(p => p.NumPhysicalCpuCores).Returns(4);
+            platform.Setup(p => p.ProcessorConstants).Returns(new ProcessorConstants());
+            platform.Setup(p => p.OverclockingIsEnabled).Returns(overclocking);
+            platform.Setup(p => p.EistIsEnabled).Returns(true);
+            platform.Setup(p => p.TurboIsEnabled).Returns(true);
+            var mailbox = new Mock<IOcMailboxAccess>();
+            mailbox.Setup(m => m.ReadMailboxValue((uint)MailboxCommand.SystemAgentRatioOffsetBeforeLogicVoltageId)).Returns(1u);
+            var resolution = (IDependencyResolution)Activator.CreateInstance(
+                typeof(DerivedControls).Assembly.GetType("BravaRex.XtuApplication.DependencyResolution"),
+                platform.Object, new Mock<IMsrAccess>().Object, new Mock<PlatformDetection.IPlatformDetect>().Object, mailbox.Object);
+            resolution.ResolveDependencies(state.ToList(), proposed.Select(c => new TuningProposal { ControlId = c.ControlId, ProposedValue = c.Proposed }).ToList());
+        }
     }
 }
