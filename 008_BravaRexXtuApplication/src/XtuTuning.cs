@@ -414,9 +414,9 @@ namespace BravaRex.XtuApplication
 
                 // When a ratio-limit control changes and control 250 was not changed by the
                 // caller, control 250 is proposed as 1. The lazy change list then picks it up, as
-                // long as its Active value is not already 1 and it is settable. If control 250
-                // does not exist, the lookup gives null and the assignment below throws.
-                if (!changeList.Contains(TccActivationModeControl))
+                // long as its Active value is not already 1 and it is settable. Without control
+                // 250 nothing is proposed.
+                if (TccActivationModeControl != null && !changeList.Contains(TccActivationModeControl))
                 {
                     foreach (var ratioLimitControlItem in changeList)
                     {
