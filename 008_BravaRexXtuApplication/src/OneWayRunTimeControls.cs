@@ -89,7 +89,8 @@ namespace BravaRex.XtuApplication
         /// </summary>
         private List<Action<IEnumerable<ProposableTuningControl>>> runtimeStatusResolvers = new List<Action<IEnumerable<ProposableTuningControl>>>()
         {
-            FIVRFaultRebootOnDisable
+            FIVRFaultRebootOnDisable,
+            SVIDToggleRebootOnDisable
         };
 
         private const decimal DisabledValue = 0.0m;

@@ -21,5 +21,15 @@ namespace XtuTests
             var item = Assert.Single(runtime.UpdateRuntimeStatus(new[] { fivr }));
             Assert.False(item.RebootRequired);
         }
+
+        [Fact]
+        public void DisablingTheSvidControlNeedsAReboot()
+        {
+            var runtime = (IOneWayRunTimeControls)Activator.CreateInstance(
+                typeof(ActivationOrdering).Assembly.GetType("BravaRex.XtuApplication.OneWayRunTimeControls"), true);
+            var svid = new ProposableTuningControl { ControlId = 75, Proposed = 0 };
+
+            Assert.True(Assert.Single(runtime.UpdateRuntimeStatus(new[] { svid })).RebootRequired);
+        }
     }
 }
