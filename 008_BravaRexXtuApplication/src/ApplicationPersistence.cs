@@ -243,13 +243,13 @@ namespace BravaRex.XtuApplication
                 Select(p => new TuningProposal() { ControlId = p.ControlId, ProposedValue = p.Proposed }).ToList();
 
             // Filtering can empty the list. In that case nothing is activated, writes stay
-            // unlocked and the result is true, but savedProposal keeps its previous value.
+            // unlocked and the result is true; savedProposal still holds this suspend's proposal.
             bootProposal = FilterBootProposalOnRestoretoBootValueList(bootProposal);
+            savedProposal = currentProposal;
 
             if (bootProposal.Count > 0)
             {
                 Log.LogImportant("Application Persistence -> Restoring Boot Settings, Total of {0} Changes, Saving {1} Proposed Changes", bootProposal.Count, currentProposal.Count);
-                savedProposal = currentProposal;
 
                 bool rebootRequired;
                 IList<TuningProposalResult> resultList = null;

@@ -3,15 +3,20 @@ namespace XtuTests
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
+    using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Net;
     using System.Net.Sockets;
     using System.ServiceModel;
+    using System.Threading;
     using BravaRex.Common;
     using BravaRex.Core;
     using BravaRex.Core.Server;
+    using BravaRex.XtuApplication;
+    using BravaRex.XtuApplication.EvritraUtility;
     using Microsoft.Win32;
+    using Moq;
     using Xunit;
 
     /// <summary>
@@ -138,6 +143,53 @@ namespace XtuTests
             using (var server = StartServer(true))
             {
                 Assert.Equal(30, server.Tuning.GetControl(100).ActiveValue);
+            }
+        }
+
+        [Fact]
+        public void AResumeProposesAgainTheChangesPendingAtThatSuspend()
+        {
+            using (var server = StartServer())
+            {
+                var power = (ServiceStateNotification)IoC.Resolve<IServiceStateNotification>();
+                CoreServerTests.Propose(server.Tuning, 100, 30);
+                Assert.True(server.Tuning.ApplyChanges(false, 0));
+                CoreServerTests.Propose(server.Tuning, 47, 80);
+                power.RaisePowerChange(true);
+                power.RaisePowerChange(false);
+                Assert.Equal(80, server.Tuning.GetControl(47).ProposedValue);
+
+                // Back at the boot values, the next suspend has nothing to roll back.
+                server.Tuning.DiscardChanges(out _);
+                CoreServerTests.Propose(server.Tuning, 100, 22);
+                Assert.True(server.Tuning.ApplyChanges(false, 0));
+                CoreServerTests.Propose(server.Tuning, 47, 70);
+                power.RaisePowerChange(true);
+                power.RaisePowerChange(false);
+                Assert.Equal(70, server.Tuning.GetControl(47).ProposedValue);
+            }
+        }
+
+        [Fact]
+        public void OcProfileValuesAreReadAlikeUnderACommaCulture()
+        {
+            string evritra = Directory.CreateDirectory(Path.Combine(FileSystemCommon.XtuDataDirectory, "Evritra")).FullName;
+            File.WriteAllText(Path.Combine(evritra, "config.xml"), "<config><target match=\"\"><level number=\"1\"><profile><control id=\"58\" value=\"0.05\"/></profile>"
+                + "<color code=\"0000FFh\"/></level></target></config>");
+            var registry = new Mock<IRegistryAbstraction>();
+            registry.Setup(r => r.DisableEvritraProfileCheck).Returns(true);
+            var info = new Mock<IServiceInformation>();
+            info.Setup(i => i.ProcessorBrandString).Returns("Bloomfield");
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(0.05m, new EvritraProfiles(registry.Object, info.Object).GetProfile(1).Single().ProposedValue);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                Directory.Delete(evritra, true);
             }
         }
 

@@ -244,7 +244,7 @@ zamSVKkrP5drIdyh18Q=
                                              {
                                                  ControlId = Convert.ToUInt32(z.Attribute("id").Value), 
                                                  ProposedValue =
-                                                     Convert.ToDecimal(z.Attribute("value").Value)
+                                                     Convert.ToDecimal(z.Attribute("value").Value, CultureInfo.InvariantCulture)
                                              })
                                      .ToArray(), 
 
