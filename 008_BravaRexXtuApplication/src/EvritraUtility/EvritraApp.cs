@@ -268,16 +268,19 @@ namespace BravaRex.XtuApplication.EvritraUtility
         /// <param name="args">Not Used</param>
         private void OnServicePreShutdown(object sender, EventArgs args)
         {
-            if (this.EvritraUtilitySupported)
+            lock (this.synchLock)
             {
-                // Revert the system defaults
-                Log.LogInformation("OnServicePreShutdown -> Reverting system to defaults");
-                // Defaults go first and the inactive profile second, the same order
-                // OnOcEnabledChanged uses when overclocking is switched off.
-                this.RevertToSystemDefaults();
+                if (this.EvritraUtilitySupported)
+                {
+                    // Revert the system defaults
+                    Log.LogInformation("OnServicePreShutdown -> Reverting system to defaults");
+                    // Defaults go first and the inactive profile second, the same order
+                    // OnOcEnabledChanged uses when overclocking is switched off.
+                    this.RevertToSystemDefaults();
 
-                // Restore the LED indicator
-                this.ApplyOcProfileLevel(ProfileLevelInactive);
+                    // Restore the LED indicator
+                    this.ApplyOcProfileLevel(ProfileLevelInactive);
+                }
             }
         }
 
@@ -332,9 +335,7 @@ namespace BravaRex.XtuApplication.EvritraUtility
         {
             lock (this.synchLock)
             {
-                // The format string has no argument, so the new state never appears in this
-                // message.
-                Log.LogInformation("OnOcEnabledChanged -> To State {0}");
+                Log.LogInformation("OnOcEnabledChanged -> To State {0}", newState);
 
                 // Are we changing state?
                 if (newState)
