@@ -140,6 +140,21 @@ namespace XtuTests
         }
 
         [Fact]
+        public void TheWatchdogIsArmedForTheLongestTimeoutTheDriverTakes()
+        {
+            var driver = new Mock<IDriverWrapper>();
+            driver.Setup(d => d.IsValid).Returns(true);
+            ulong key = 7;
+            driver.Setup(d => d.DeviceIoControl(It.IsAny<uint>(), out key)).Returns(0L);
+            var capabilities = new IccWdtCapabilitiesStruct { MinimumTimeoutPeriod = 5, MaximumTimeoutPeriod = 600, TimeoutResolution = 1 };
+            driver.Setup(d => d.DeviceIoControl(It.IsAny<uint>(), It.IsAny<object>(), out capabilities)).Returns(0L);
+
+            new BravaRex.HardwareAccess.WatchdogAccess(new PchWatchdogService(driver.Object)).StartWatchdogTimer();
+
+            driver.Verify(d => d.DeviceIoControl(It.IsAny<uint>(), It.Is<object>(o => o is IccWdtReloadAndStartStruct && ((IccWdtReloadAndStartStruct)o).CountdownVal == 599)));
+        }
+
+        [Fact]
         public void AWatchdogStopWhoseLockFailsReportsIt()
         {
             var driver = new Mock<IDriverWrapper>();

@@ -5,7 +5,7 @@ namespace BravaRex.HardwareAccess
 
     /// <summary>
     /// The watchdog over the watchdog service; an armed timer runs for the longest period the
-    /// service allows.
+    /// service allows, one resolution step below its maximum, which the service does not take.
     /// </summary>
     public class WatchdogAccess : IWatchdogAccess
     {
@@ -41,12 +41,12 @@ namespace BravaRex.HardwareAccess
 
         public void StartWatchdogTimer()
         {
-            this.watchdogService.Start(this.watchdogService.MaximumTimeoutPeriod);
+            this.watchdogService.Start(this.watchdogService.MaximumTimeoutPeriod - this.watchdogService.TimeoutResolution);
         }
 
         public void StartWatchdogTimerDuringNextBoot()
         {
-            this.watchdogService.StartAtBoot(this.watchdogService.MaximumTimeoutPeriod);
+            this.watchdogService.StartAtBoot(this.watchdogService.MaximumTimeoutPeriod - this.watchdogService.TimeoutResolution);
         }
 
         public void DisArmWatchdogTimer()
