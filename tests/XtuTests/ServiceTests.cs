@@ -152,21 +152,18 @@ namespace XtuTests
             using (var server = StartServer())
             {
                 var power = (ServiceStateNotification)IoC.Resolve<IServiceStateNotification>();
-                CoreServerTests.Propose(server.Tuning, 100, 30);
-                Assert.True(server.Tuning.ApplyChanges(false, 0));
-                CoreServerTests.Propose(server.Tuning, 47, 80);
-                power.RaisePowerChange(true);
-                power.RaisePowerChange(false);
-                Assert.Equal(80, server.Tuning.GetControl(47).ProposedValue);
 
-                // Back at the boot values, the next suspend has nothing to roll back.
-                server.Tuning.DiscardChanges(out _);
-                CoreServerTests.Propose(server.Tuning, 100, 22);
-                Assert.True(server.Tuning.ApplyChanges(false, 0));
-                CoreServerTests.Propose(server.Tuning, 47, 70);
-                power.RaisePowerChange(true);
-                power.RaisePowerChange(false);
-                Assert.Equal(70, server.Tuning.GetControl(47).ProposedValue);
+                // The second pass is back at the boot values, so its suspend has nothing to roll back.
+                foreach (var (ratio, limit) in new[] { (30m, 80m), (22m, 70m) })
+                {
+                    server.Tuning.DiscardChanges(out _);
+                    CoreServerTests.Propose(server.Tuning, 100, ratio);
+                    Assert.True(server.Tuning.ApplyChanges(false, 0));
+                    CoreServerTests.Propose(server.Tuning, 47, limit);
+                    power.RaisePowerChange(true);
+                    power.RaisePowerChange(false);
+                    Assert.Equal(limit, server.Tuning.GetControl(47).ProposedValue);
+                }
             }
         }
 
