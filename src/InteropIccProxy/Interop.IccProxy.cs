@@ -57,9 +57,9 @@ namespace Interop.IccProxy {
         /// The callback may come on a COM thread, not the subscriber's thread. A null delegate
         /// makes the call a no-op, not an error.
         /// </summary>
-        public void IccLibClockChanged(byte a, bool b, _ICC_CLOCK_SETTINGSEx c) {
+        public void IccLibClockChanged(byte clockId, bool runtimeChange, _ICC_CLOCK_SETTINGSEx clockSettings) {
             if ((this.m_IccLibClockChangedDelegate != null)) {
-                this.m_IccLibClockChangedDelegate(a, b, c);
+                this.m_IccLibClockChangedDelegate(clockId, runtimeChange, clockSettings);
             }
         }
         
@@ -90,7 +90,7 @@ namespace Interop.IccProxy {
             // FindConnectionPoint reports failure as an exception, so when the object exposes no
             // such source the exception propagates out of add_IccLibClockChanged.
             this.m_ConnectionPointContainer.FindConnectionPoint(ref eventGuid, out tmp);
-            this.m_ConnectionPoint = ((System.Runtime.InteropServices.ComTypes.IConnectionPoint)(tmp));
+            this.m_ConnectionPoint = tmp;
             this.m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
         
@@ -112,7 +112,7 @@ namespace Interop.IccProxy {
                 _IIccProxyClockManipulationsEvents_SinkHelper sinkHelper = new _IIccProxyClockManipulationsEvents_SinkHelper();
                 int cookie = 0;
                 // Advise is called before the cookie and delegate are stored. A callback that
-                // arrives between Advise and the assignment on 79 finds a null delegate, and the
+                // arrives between Advise and the delegate assignment below finds a null delegate, and the
                 // sink helper ignores it.
                 this.m_ConnectionPoint.Advise(sinkHelper, out cookie);
                 sinkHelper.m_dwCookie = cookie;
