@@ -1,5 +1,4 @@
-using System.Collections
-.Generic;
+using System.Collections.Generic;
 using System.Security;
 using System.Security.Cryptography;
 
