@@ -48,13 +48,13 @@ namespace BravaRex.XtuApplication
             sort = SortId(sort, 89u, 1);
             sort = SortId(sort, 2u, 1);
 
-            foreach (var performance in ControlIdHelper.ProcessorCoreVoltageOverride)
+            foreach (var voltageOverride in ControlIdHelper.ProcessorCoreVoltageOverride)
             {
                 // For override ids the direction is measured on the raw changeList rather than on
                 // the sorted sequence. The result is the same, because the sequence contains the
                 // same items.
-                sort = SortId(sort, performance,
-                CountIncreasingId(changeList, performance),
+                sort = SortId(sort, voltageOverride,
+                CountIncreasingId(changeList, voltageOverride),
                 1);
             }
 

@@ -285,9 +285,8 @@ namespace BravaRex.XtuApplication
         }
         /// <summary>
         /// If RestoreControlList is non-empty, only ids in that list are rolled back. Otherwise
-        /// every id except those in RestoreExcludeControlList is rolled back. The temp list is the
-        /// same list object, so removal happens in place, and an exception returns whatever has
-        /// been filtered so far.
+        /// every id except those in RestoreExcludeControlList is rolled back. Removal happens in place,
+        /// and an exception returns whatever has been filtered so far.
         /// </summary>
         private List<TuningProposal> FilterBootProposalOnRestoretoBootValueList(List<TuningProposal> bootProposal)
         {
@@ -301,23 +300,19 @@ namespace BravaRex.XtuApplication
                     // Restore all except
                     if ((defaultRestoreExcludeList != null) && (defaultRestoreExcludeList.Count != 0))
                     {
-                        List<TuningProposal > tempBootProposal = bootProposal;
                         foreach (TuningProposal proposal in bootProposal.Where(tuningProposal => tuningSystem.RestoreExcludeControlList.Contains(tuningProposal.ControlId)).ToList())
                         {
-                            tempBootProposal.Remove(proposal);
+                            bootProposal.Remove(proposal);
                         }
-                        bootProposal = tempBootProposal;
                     }
                 }
                 else
                 {
-                    List<TuningProposal> tempBootProposal = bootProposal;
                     // Restore the setting which in the list
                     foreach (TuningProposal proposal in bootProposal.Where(tuningProposal => !tuningSystem.RestoreControlList.Contains(tuningProposal.ControlId)).ToList())
                     {
-                        tempBootProposal.Remove(proposal);
+                        bootProposal.Remove(proposal);
                     }
-                    bootProposal = tempBootProposal;
                 }
             }
             catch (Exception e)

@@ -59,7 +59,7 @@ namespace BravaRex.XtuApplication
                 {          
                     // Depends on the enum's numeric order: only families numbered at or below HSW
                     // get the bin limit.
-                    if ((int)platformInfo.ProcessorFamily <= (int)ProcessorFamily.HSW)
+                    if (platformInfo.ProcessorFamily <= ProcessorFamily.HSW)
                     {
                         List<decimal> allowedOcValues = ratioControl.SupportedValues.ToList();
                         // Caps each ratio at its default plus the allowed bins, e.g. default 40
@@ -85,16 +85,16 @@ namespace BravaRex.XtuApplication
             TuningControlData coreratiolimit = filteredControlList.FirstOrDefault(v => v.ControlId == 76u);
             // Reads the max-turbo control after the passes above, so its Max reflects the already
             // trimmed list.
-            TuningControlData coremaxromulti = filteredControlList.FirstOrDefault(v => v.ControlId == ControlIdHelper.CoreMaxTurboRatio[0]);
+            TuningControlData coreMaxTurboRatio = filteredControlList.FirstOrDefault(v => v.ControlId == ControlIdHelper.CoreMaxTurboRatio[0]);
 
             if (coreratiolimit != null)
             {
                 List<decimal> supportedratios = coreratiolimit.SupportedValues.ToList();
 
-                if (coremaxromulti != null)
+                if (coreMaxTurboRatio != null)
                 {
                     // Max throws if this control has no supported values left after trimming.
-                    decimal maxRatio = coremaxromulti.SupportedValues.Max();
+                    decimal maxRatio = coreMaxTurboRatio.SupportedValues.Max();
 
                     supportedratios.RemoveAll(v => v > maxRatio);
                 }
@@ -105,14 +105,14 @@ namespace BravaRex.XtuApplication
             //core ratio limit (1.7)
             TuningControlData coreratiolimit17 = filteredControlList.FirstOrDefault(v => v.ControlId == 0u);
 
-            if (coreratiolimit17 != null && coremaxromulti != null)
+            if (coreratiolimit17 != null && coreMaxTurboRatio != null)
             {
                 // A read-only limit above the max turbo ratio is lowered to match it, for both the
                 // boot and active values.
-                if (!coreratiolimit17.Settable && coreratiolimit17.Active > coremaxromulti.Active)
+                if (!coreratiolimit17.Settable && coreratiolimit17.Active > coreMaxTurboRatio.Active)
                 {
-					coreratiolimit17.AtBoot = coremaxromulti.AtBoot;
-					coreratiolimit17.Active = coremaxromulti.Active;
+					coreratiolimit17.AtBoot = coreMaxTurboRatio.AtBoot;
+					coreratiolimit17.Active = coreMaxTurboRatio.Active;
                 }
             }
 
@@ -122,9 +122,9 @@ namespace BravaRex.XtuApplication
                 {
                     // When the limit is settable, turbo ratios below its smallest supported value
                     // are removed; Min throws if its list is empty.
-                    var cratiolimitsmax = coreratiolimit17.SupportedValues.Min();
+                    var minimumCoreRatioLimit = coreratiolimit17.SupportedValues.Min();
                     List<decimal> allowedValues = ratioControl.SupportedValues.ToList();
-                    allowedValues.RemoveAll(v => v < cratiolimitsmax);
+                    allowedValues.RemoveAll(v => v < minimumCoreRatioLimit);
                     ratioControl.SupportedValues = allowedValues;
                 }
             }

@@ -59,7 +59,7 @@ namespace BravaRex.XtuApplication
         /// </summary>
         private static uint[] perCoreRatios = ControlIdHelper.ProcessorCoreRatioLimit.ToArray();
         private static uint[] voltageOverride = { (uint)TuningControlId.CoreVoltageOverride, (uint)TuningControlId.GraphicsVoltageOverride, (uint)TuningControlId.RingVoltageOverride, (uint)TuningControlId.SystemAgentVoltageOverride };
-        private static uint[] votageTargets = { (uint)TuningControlId.CoreVoltageTarget, (uint)TuningControlId.GraphicsVoltageTarget, (uint)TuningControlId.RingVoltageTarget, (uint)TuningControlId.SystemAgentVoltageTarget };
+        private static uint[] voltageTargets = { (uint)TuningControlId.CoreVoltageTarget, (uint)TuningControlId.GraphicsVoltageTarget, (uint)TuningControlId.RingVoltageTarget, (uint)TuningControlId.SystemAgentVoltageTarget };
         private static uint[] voltageModes = { (uint)TuningControlId.CoreVoltageMode, (uint)TuningControlId.GraphicsVoltageMode, (uint)TuningControlId.RingVoltageMode, (uint)TuningControlId.SystemAgentVoltageMode };
 
         private static uint[] iccMaxValue = { (uint)TuningControlId.PldmIccMax, (uint)TuningControlId.ProcessorLongIccMax, (uint)TuningControlId.ProcessorShortIccMax, (uint)TuningControlId.GraphicsSlowSlewRateIccMax, (uint)TuningControlId.GraphicsDf3IccMax };
@@ -103,7 +103,7 @@ namespace BravaRex.XtuApplication
             RefClockRatioEnable,
             RefClockRatioDisable,
             MemoryMultiplierLimits,
-            SameAdressVRDependency,
+            SameAddressVRDependency,
             HaswellVoltageDefaultMode,
             PackagePowerLimitValues,
             HaswellGraphicsRatioLimit,
@@ -152,7 +152,7 @@ namespace BravaRex.XtuApplication
             }
             catch (Exception e)
             {
-                BravaRex.Common.Log.LogInformation("Error filtering out unwanted Active cores/ Per Cores, Voltage Offset and Voltage Target controls from pre defined array list " + e.Message.ToString());
+                BravaRex.Common.Log.LogInformation("Error filtering out unwanted Active cores/ Per Cores, Voltage Offset and Voltage Target controls from pre defined array list " + e.Message);
 
             }
 
@@ -160,7 +160,7 @@ namespace BravaRex.XtuApplication
             if (this.platformInformation.ProcessorConstants.IsServer && this.platformInformation.ProcessorFamily >= ProcessorFamily.SkylakeProcessor)
             {
                 voltageOverride = voltageOverride.Except(new[] { (uint)TuningControlId.RingVoltageOverride }).ToArray();
-                votageTargets = votageTargets.Except(new[] { (uint)TuningControlId.RingVoltageTarget }).ToArray();
+                voltageTargets = voltageTargets.Except(new[] { (uint)TuningControlId.RingVoltageTarget }).ToArray();
                 voltageModes = voltageModes.Except(new[] { (uint)TuningControlId.RingVoltageMode }).ToArray();
             }
 
@@ -451,17 +451,17 @@ namespace BravaRex.XtuApplication
             }
 
             Dictionary<uint, decimal> activeCoreRatioResolution = new Dictionary<uint, decimal>();
-            // Despite its name, this takes the highest per-core ratio, combining proposed per-core
+            // This takes the highest per-core ratio, combining proposed per-core
             // values with the current values of per-core controls not being proposed. Every
             // active-core ratio is then driven to it. Example: per-core values 45, 47 and 46 set
             // all active-core ratios to 47, snapped down to each control's supported values.
-            decimal minimumCoreRatio = perCoreProposals.Select(tp => tp.ProposedValue)
+            decimal maximumCoreRatio = perCoreProposals.Select(tp => tp.ProposedValue)
                 .Concat(tuningState.Where(ptc => ControlIdHelper.ProcessorCoreRatioLimit.Contains(ptc.ControlId) && !tuningProposal.Select(tp => tp.ControlId).Contains(ptc.ControlId)).Select(ptc => ptc.Proposed))
                 .Max();
 
             foreach (ProposableTuningControl ratio in tuningState.Where(ptc => ControlIdHelper.CoreMaxTurboRatio.Contains(ptc.ControlId)))
             {
-                activeCoreRatioResolution[ratio.ControlId] = minimumCoreRatio;
+                activeCoreRatioResolution[ratio.ControlId] = maximumCoreRatio;
             }
 
             ApplyDependencyResolution(tuningState, tuningProposal.Select(x => x.ControlId), activeCoreRatioResolution, true);
@@ -754,7 +754,7 @@ namespace BravaRex.XtuApplication
             }
             catch (Exception e)
             {
-                BravaRex.Common.Log.LogInformation("Error while TRL dependency" + e.Message.ToString());
+                BravaRex.Common.Log.LogInformation("Error while TRL dependency" + e.Message);
 
             }
         }
@@ -1242,10 +1242,10 @@ namespace BravaRex.XtuApplication
             {
                 foreach (uint control in disableIaControl)
                 {
-                    ProposableTuningControl gfxControl = tuningState.FirstOrDefault(v => v.ControlId == control);
-                    if (gfxControl != null)
+                    ProposableTuningControl iaControl = tuningState.FirstOrDefault(v => v.ControlId == control);
+                    if (iaControl != null)
                     {
-                        if (!gfxControl.Proposed.Equals(gfxControl.Active))
+                        if (!iaControl.Proposed.Equals(iaControl.Active))
                         {
                             sandybridgeIAMSROverride.Proposed = DisabledValue;
                             sandybridgeIAMSROverride.Settable = true;
@@ -1519,9 +1519,9 @@ namespace BravaRex.XtuApplication
             {
                 // The later of the uncore and memory proposals decides which side is adjusted.
                 // This requires at least one of them to be proposed.
-                TuningProposal firstLast = tuningProposal.LastOrDefault(v => (v.ControlId == (uint)TuningControlId.UncoreRatio) || (v.ControlId == (uint)TuningControlId.IrmCurrentTimingIndex));
+                TuningProposal lastProposal = tuningProposal.LastOrDefault(v => (v.ControlId == (uint)TuningControlId.UncoreRatio) || (v.ControlId == (uint)TuningControlId.IrmCurrentTimingIndex));
 
-                if (firstLast.ControlId == (uint)TuningControlId.UncoreRatio)
+                if (lastProposal.ControlId == (uint)TuningControlId.UncoreRatio)
                 {
                     EnforceUncoreToMemoryMultiplierRatio(uncoreMultiplier, memoryMultiplier, false, platformInfo.ProcessorModel);
                 }
@@ -1646,7 +1646,7 @@ namespace BravaRex.XtuApplication
             ApplyDependencyResolution(tuningState, tuningProposal.Select(x => x.ControlId), controlResolution, true);
         }
 
-        internal static void SameAdressVRDependency(IEnumerable<ProposableTuningControl> tuningState, IEnumerable<TuningProposal> tuningProposal, IPlatformInformation platformInfo, IOcMailboxAccess mailboxReader)
+        internal static void SameAddressVRDependency(IEnumerable<ProposableTuningControl> tuningState, IEnumerable<TuningProposal> tuningProposal, IPlatformInformation platformInfo, IOcMailboxAccess mailboxReader)
         {
             // Only do this for broadwell onwards.
             if (platformInfo.ProcessorFamily < ProcessorFamily.BroadwellProcessor)
@@ -1669,9 +1669,9 @@ namespace BravaRex.XtuApplication
                 {
                     ProposeSameVRControl(tuningState, proposal, existingValue_domain, voltageOverride);
                 }
-                else if (votageTargets.Contains(proposal.ControlId))
+                else if (voltageTargets.Contains(proposal.ControlId))
                 {
-                    ProposeSameVRControl(tuningState, proposal, existingValue_domain, votageTargets);
+                    ProposeSameVRControl(tuningState, proposal, existingValue_domain, voltageTargets);
                 }
                 else if (voltageModes.Contains(proposal.ControlId))
                 {

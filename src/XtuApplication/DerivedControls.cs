@@ -114,12 +114,12 @@ namespace BravaRex.XtuApplication
         internal static ProposableTuningControl MaxGraphicsTurboFrequency(IEnumerable<ProposableTuningControl> tuningControls, IXmpDataAccess xmpAccess, IPlatformInformation platformInfo)
         {
             var multiplier = tuningControls.FirstOrDefault(v => v.ControlId == 1);
-            var graphicsMultipler = tuningControls.FirstOrDefault(v => v.ControlId == 59); // Graphics Turbo Ratio
+            var graphicsMultiplier = tuningControls.FirstOrDefault(v => v.ControlId == 59); // Graphics Turbo Ratio
             var referenceClockRatio = GetReferenceClockRatio(tuningControls);
 
-            if (multiplier != null && referenceClockRatio != null && graphicsMultipler != null)
+            if (multiplier != null && referenceClockRatio != null && graphicsMultiplier != null)
             {
-                return CreateDerivedControlData(0xD0000004, multiplier.Proposed * referenceClockRatio.Proposed * graphicsMultipler.Proposed, multiplier.Active * referenceClockRatio.Active * graphicsMultipler.Active, multiplier.Default * referenceClockRatio.Default * graphicsMultipler.Default, multiplier.AtBoot * referenceClockRatio.AtBoot * graphicsMultipler.AtBoot);
+                return CreateDerivedControlData(0xD0000004, multiplier.Proposed * referenceClockRatio.Proposed * graphicsMultiplier.Proposed, multiplier.Active * referenceClockRatio.Active * graphicsMultiplier.Active, multiplier.Default * referenceClockRatio.Default * graphicsMultiplier.Default, multiplier.AtBoot * referenceClockRatio.AtBoot * graphicsMultiplier.AtBoot);
             }
 
             return null;
@@ -135,15 +135,15 @@ namespace BravaRex.XtuApplication
             // enabled; otherwise no control is produced.
             bool turboEnabled = platformInfo.IsTurboCapable && platformInfo.TurboIsEnabled;
             var multiplier = tuningControls.FirstOrDefault(v => v.ControlId == 1);
-            var maxTurbBoost = tuningControls.FirstOrDefault(v => v.ControlId == ControlIdHelper.CoreMaxTurboRatio[0]); // CoreMaxTurboRatio1 , core 0
+            var maxTurboBoost = tuningControls.FirstOrDefault(v => v.ControlId == ControlIdHelper.CoreMaxTurboRatio[0]); // CoreMaxTurboRatio1 , core 0
             // When the per-core turbo ratio control is missing, control 63 is used in its place.
-            if (maxTurbBoost == null)
-                maxTurbBoost = tuningControls.FirstOrDefault(v => v.ControlId == 63); // Graphics, GraphicsTurboRatio
+            if (maxTurboBoost == null)
+                maxTurboBoost = tuningControls.FirstOrDefault(v => v.ControlId == 63); // Graphics, GraphicsTurboRatio
             var referenceClockRatio = GetReferenceClockRatio(tuningControls);
 
-            if (turboEnabled && multiplier != null && referenceClockRatio != null && maxTurbBoost != null)
+            if (turboEnabled && multiplier != null && referenceClockRatio != null && maxTurboBoost != null)
             {
-                return CreateDerivedControlData(0xD0000002, multiplier.Proposed * referenceClockRatio.Proposed * maxTurbBoost.Proposed, multiplier.Active * referenceClockRatio.Active * maxTurbBoost.Active, multiplier.Default * referenceClockRatio.Default * maxTurbBoost.Default, multiplier.AtBoot * referenceClockRatio.AtBoot * maxTurbBoost.AtBoot);
+                return CreateDerivedControlData(0xD0000002, multiplier.Proposed * referenceClockRatio.Proposed * maxTurboBoost.Proposed, multiplier.Active * referenceClockRatio.Active * maxTurboBoost.Active, multiplier.Default * referenceClockRatio.Default * maxTurboBoost.Default, multiplier.AtBoot * referenceClockRatio.AtBoot * maxTurboBoost.AtBoot);
             }
 
             return null;
@@ -308,12 +308,11 @@ namespace BravaRex.XtuApplication
         {
             var xmpProfileValue = tuningControls.FirstOrDefault(v => v.ControlId == 64); // XmpProfile
             var memoryRatio = tuningControls.FirstOrDefault(v => v.ControlId == 19); // MemoryRatio
-            var memRatio = memoryRatio;
-            if (memRatio == null)
+            if (memoryRatio == null)
                 return null;
             if (xmpProfileValue != null && xmpAccess != null)
             {
-                var modifiedMemoryRatio = MultiplexXmpProfileValue(19, xmpProfileValue.Proposed, memRatio.Default, memRatio.Proposed, xmpAccess);
+                var modifiedMemoryRatio = MultiplexXmpProfileValue(19, xmpProfileValue.Proposed, memoryRatio.Default, memoryRatio.Proposed, xmpAccess);
 
                 // The line right underneath is used to multiplex 0 values of 
                 // xmp profile values active value because they are chosen to
@@ -321,7 +320,7 @@ namespace BravaRex.XtuApplication
                 // multiplexing must return 0 instead of default value.
                 if (modifiedMemoryRatio.Equals(0))
                 {
-                    return memRatio;
+                    return memoryRatio;
                 }
 
                 return CreateDerivedControlData(19, modifiedMemoryRatio, memoryRatio.Active, memoryRatio.Default, memoryRatio.AtBoot);

@@ -69,7 +69,7 @@ namespace BravaRex.XtuApplication
         }
         internal static void SVIDToggleRebootOnDisable(IEnumerable<ProposableTuningControl> tuningState)
         {
-            var c = tuningState.FirstOrDefault(v => v.ControlId == 75);
+            var c = tuningState.FirstOrDefault(v => v.ControlId == BravaRex.Common.ControlIdHelper.SvidCtrl);
 
             if (c != null)
             {

@@ -148,29 +148,29 @@ namespace BravaRex.XtuApplication
                                 if (msrEnableControl.Active == 0)
                                 {
                                     Log.LogInformation("Filtering TurboPackageTdpExtended and TurboPackageTdpExtended control.");
-                                    TuningControlData msrTdpControl = (from item in smiTuningControls
+                                    TuningControlData smiTdpControl = (from item in smiTuningControls
                                                                        where item.ControlId == 48u
                                                                        select item).FirstOrDefault();
 
-                                    TuningControlData SmiTurboExtTdpControl = (from item in this.tuningControls
+                                    TuningControlData aggregateTdpControl = (from item in this.tuningControls
                                                                                where item.ControlId == 48u
                                                                                select item).FirstOrDefault();
 
-                                    if (msrTdpControl != null && SmiTurboExtTdpControl != null)
+                                    if (smiTdpControl != null && aggregateTdpControl != null)
                                     {
                                         Log.LogInformation("Updating turboModePowerExtendedMaxControl active value.");
-                                        SmiTurboExtTdpControl.Active = msrTdpControl.Active;
+                                        aggregateTdpControl.Active = smiTdpControl.Active;
                                     }
 
                                     Log.LogInformation("Filtering turboModePowerShortMaxSmiControl and turboModePowerShortMaxControl control.");
-                                    TuningControlData msrWriteControl = (from item in smiTuningControls
+                                    TuningControlData smiPl2Control = (from item in smiTuningControls
                                                                          where item.ControlId == 47u
                                                                          select item).FirstOrDefault();
 
-                                    TuningControlData smiWriteControl = (from item in this.tuningControls
+                                    TuningControlData aggregatePl2Control = (from item in this.tuningControls
                                                                          where item.ControlId == 47u
                                                                          select item).FirstOrDefault();
-                                    if (msrWriteControl != null && smiWriteControl != null)
+                                    if (smiPl2Control != null && aggregatePl2Control != null)
                                     {
                                         try
                                         {
@@ -178,7 +178,7 @@ namespace BravaRex.XtuApplication
                                             // so 25 becomes 200. The cast to ulong truncates, so
                                             // 25.06 becomes 200. A failed write is logged, and the
                                             // aggregate is still updated to the SMI value.
-                                            this.msrAccess.WriteMsr(MsrFieldId.PlatformPowerLimit1, (ulong)(msrWriteControl.Active * 8m));
+                                            this.msrAccess.WriteMsr(MsrFieldId.PlatformPowerLimit1, (ulong)(smiPl2Control.Active * 8m));
                                             Log.LogInformation("Writing SMI value to MSR when PL2 is disabled");
                                         }
                                         catch (Exception ex)
@@ -186,7 +186,7 @@ namespace BravaRex.XtuApplication
                                             Log.LogError(ex.Message);
                                         }
                                         Log.LogInformation("Updating turboModePowerShortMaxControl active value.");
-                                        smiWriteControl.Active = msrWriteControl.Active;
+                                        aggregatePl2Control.Active = smiPl2Control.Active;
                                     }
                                 }
                                 else
@@ -515,11 +515,11 @@ namespace BravaRex.XtuApplication
                             // intersection is stored as it is, and the final check then marks the
                             // control not settable. For example, {1,2,3} merged with {3,4} gives
                             // {3}, which is ignored without a reboot and kept with one.
-                            List<decimal> difference = aggregateControl.SupportedValues.Intersect(controlData.SupportedValues).ToList();
+                            List<decimal> intersection = aggregateControl.SupportedValues.Intersect(controlData.SupportedValues).ToList();
 
-                            if (difference.Count > 1 || aggregateControl.RebootRequired == true)
+                            if (intersection.Count > 1 || aggregateControl.RebootRequired == true)
                             {
-                                aggregateControl.SupportedValues = difference;
+                                aggregateControl.SupportedValues = intersection;
                             }
                         }
                         else

@@ -388,15 +388,15 @@ namespace BravaRex.XtuApplication
                     // monitors in the same pass are still read.
                     try
                     {
-                        foreach (var monitors in this.hardwareAccessMonitors)
+                        foreach (var monitorService in this.hardwareAccessMonitors)
                         {
                             // A monitor id is read only from a service that lists it and reports
                             // its monitors ready; if two ready services list the same id, the
                             // later one in the collection overwrites the earlier value.
-                            if (monitors.AvailableMonitors.Select(v => v.MonitorId).ToList().Contains(current.MonitorId)
-                                && monitors.MonitorsReady)
+                            if (monitorService.AvailableMonitors.Select(v => v.MonitorId).ToList().Contains(current.MonitorId)
+                                && monitorService.MonitorsReady)
                             {
-                                decimal value = this.GetValue(current.MonitorId, monitors);
+                                decimal value = this.GetValue(current.MonitorId, monitorService);
 
                                 // These monitors are reported as ratios and are turned into
                                 // frequencies by multiplying by the reference clock, e.g. a ratio

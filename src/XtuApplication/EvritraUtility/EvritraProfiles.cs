@@ -179,7 +179,7 @@ zamSVKkrP5drIdyh18Q=
                 XmlNodeList list =  doc.GetElementsByTagName(SignatureElementName);
                 // Only the first Signature element is checked. If there is none, the cast yields
                 // null, LoadXml throws, and the check fails.
-                signatureVerification.LoadXml((XmlElement)(list[0] as XmlElement));
+                signatureVerification.LoadXml(list[0] as XmlElement);
                 // With the second argument true, only the signature is checked against the
                 // embedded certificate, and the certificate chain is not built or validated.
                 return signatureVerification.CheckSignature(cert, true);
