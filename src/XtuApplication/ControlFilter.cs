@@ -55,7 +55,7 @@ namespace BravaRex.XtuApplication
             {
                 // ID 63 is limited along with the turbo ratio controls, here and in the
                 // maximum-ratio pass below.
-                foreach (TuningControlData ratioControl in filteredControlList.Where(v => ControlIdHelper.IsTurboRatioControl(v.ControlId) || v.ControlId == 63u))
+                foreach (TuningControlData ratioControl in filteredControlList.Where(v => ControlIdHelper.IsTurboRatioControl(v.ControlId) || v.ControlId == (uint)TuningControlId.ProcessorERuntimeTurboOverride))
                 {          
                     // Depends on the enum's numeric order: only families numbered at or below HSW
                     // get the bin limit.
@@ -74,7 +74,7 @@ namespace BravaRex.XtuApplication
             decimal maximumTurboRatio = GetMaximumTurboRatio(this.platformInfo.ProcessorFamily);
 
             // remove all ratios over the allowed maximum
-            foreach (var ratioControl in filteredControlList.Where(v => ControlIdHelper.IsTurboRatioControl(v.ControlId) || v.ControlId == 63u))
+            foreach (var ratioControl in filteredControlList.Where(v => ControlIdHelper.IsTurboRatioControl(v.ControlId) || v.ControlId == (uint)TuningControlId.ProcessorERuntimeTurboOverride))
             {
                 List<decimal> allowedValues = ratioControl.SupportedValues.ToList();
                 allowedValues.RemoveAll(v => v > maximumTurboRatio);
@@ -138,7 +138,7 @@ namespace BravaRex.XtuApplication
             // Turbo controls go only when the CPU reports no turbo and the MSR field reads zero.
             if (!platformInfo.IsTurboCapable && readMsrResult == 0)
             {
-                filteredControlList.RemoveAll(v => v.ControlId == 26u);
+                filteredControlList.RemoveAll(v => v.ControlId == (uint)TuningControlId.TurboModeEnable);
                 filteredControlList.RemoveAll(v => ControlIdHelper.IsTurboRatioControl(v.ControlId));
                 filteredControlList.RemoveAll(v => v.ControlId == 46u);
             }

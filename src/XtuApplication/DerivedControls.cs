@@ -138,7 +138,7 @@ namespace BravaRex.XtuApplication
             var maxTurboBoost = tuningControls.FirstOrDefault(v => v.ControlId == ControlIdHelper.CoreMaxTurboRatio[0]); // CoreMaxTurboRatio1 , core 0
             // When the per-core turbo ratio control is missing, control 63 is used in its place.
             if (maxTurboBoost == null)
-                maxTurboBoost = tuningControls.FirstOrDefault(v => v.ControlId == 63); // Graphics, GraphicsTurboRatio
+                maxTurboBoost = tuningControls.FirstOrDefault(v => v.ControlId == (uint)TuningControlId.ProcessorERuntimeTurboOverride);
             var referenceClockRatio = GetReferenceClockRatio(tuningControls);
 
             if (turboEnabled && multiplier != null && referenceClockRatio != null && maxTurboBoost != null)
@@ -198,7 +198,7 @@ namespace BravaRex.XtuApplication
                 platformInfo.ProcessorFamily == ProcessorFamily.ProcessorXeon ||
                 (
                     ( tuningControls.Any(v => v.ControlId == 73) ) &&
-                    ( tuningControls.Any(v => v.ControlId == 19) )
+                    ( tuningControls.Any(v => v.ControlId == (uint)TuningControlId.MemoryRatio) )
                 )
             );
             // Without the newer policy or its controls, memory frequency falls back to the value
@@ -259,7 +259,7 @@ namespace BravaRex.XtuApplication
                     xmpProposed = true;
                     //Check that the profile holds both memory ratio controls
                     xmpFrequencyAvailable = xmpAccess?.Profile1Values != null && xmpAccess.Profile1Values.Any(v => v.ControlId == 73)
-                        && xmpAccess.Profile1Values.Any(v => v.ControlId == 19);
+                        && xmpAccess.Profile1Values.Any(v => v.ControlId == (uint)TuningControlId.MemoryRatio);
                     return;
                 }
                 else if (xmpProfileValue.Proposed.Equals(3))
@@ -267,7 +267,7 @@ namespace BravaRex.XtuApplication
                     xmpProposed = true;
                     //Check that the profile holds both memory ratio controls
                     xmpFrequencyAvailable = xmpAccess?.Profile2Values != null && xmpAccess.Profile2Values.Any(v => v.ControlId == 73)
-                        && xmpAccess.Profile2Values.Any(v => v.ControlId == 19);
+                        && xmpAccess.Profile2Values.Any(v => v.ControlId == (uint)TuningControlId.MemoryRatio);
                     return;
                 }
                 else
@@ -307,12 +307,12 @@ namespace BravaRex.XtuApplication
         static private ProposableTuningControl GetMemoryMultiplier(IEnumerable<ProposableTuningControl> tuningControls, IXmpDataAccess xmpAccess)
         {
             var xmpProfileValue = tuningControls.FirstOrDefault(v => v.ControlId == 64); // XmpProfile
-            var memoryRatio = tuningControls.FirstOrDefault(v => v.ControlId == 19); // MemoryRatio
+            var memoryRatio = tuningControls.FirstOrDefault(v => v.ControlId == (uint)TuningControlId.MemoryRatio); // MemoryRatio
             if (memoryRatio == null)
                 return null;
             if (xmpProfileValue != null && xmpAccess != null)
             {
-                var modifiedMemoryRatio = MultiplexXmpProfileValue(19, xmpProfileValue.Proposed, memoryRatio.Default, memoryRatio.Proposed, xmpAccess);
+                var modifiedMemoryRatio = MultiplexXmpProfileValue((uint)TuningControlId.MemoryRatio, xmpProfileValue.Proposed, memoryRatio.Default, memoryRatio.Proposed, xmpAccess);
 
                 // The line right underneath is used to multiplex 0 values of 
                 // xmp profile values active value because they are chosen to
@@ -323,7 +323,7 @@ namespace BravaRex.XtuApplication
                     return memoryRatio;
                 }
 
-                return CreateDerivedControlData(19, modifiedMemoryRatio, memoryRatio.Active, memoryRatio.Default, memoryRatio.AtBoot);
+                return CreateDerivedControlData((uint)TuningControlId.MemoryRatio, modifiedMemoryRatio, memoryRatio.Active, memoryRatio.Default, memoryRatio.AtBoot);
             }
 
             return memoryRatio;

@@ -149,11 +149,11 @@ namespace BravaRex.XtuApplication
                                 {
                                     Log.LogInformation("Filtering TurboPackageTdpExtended and TurboPackageTdpExtended control.");
                                     TuningControlData smiTdpControl = (from item in smiTuningControls
-                                                                       where item.ControlId == 48u
+                                                                       where item.ControlId == (uint)TuningControlId.PackageTdpLimit
                                                                        select item).FirstOrDefault();
 
                                     TuningControlData aggregateTdpControl = (from item in this.tuningControls
-                                                                               where item.ControlId == 48u
+                                                                               where item.ControlId == (uint)TuningControlId.PackageTdpLimit
                                                                                select item).FirstOrDefault();
 
                                     if (smiTdpControl != null && aggregateTdpControl != null)
@@ -164,11 +164,11 @@ namespace BravaRex.XtuApplication
 
                                     Log.LogInformation("Filtering turboModePowerShortMaxSmiControl and turboModePowerShortMaxControl control.");
                                     TuningControlData smiPl2Control = (from item in smiTuningControls
-                                                                         where item.ControlId == 47u
+                                                                         where item.ControlId == (uint)TuningControlId.PackageShortTdpLimit
                                                                          select item).FirstOrDefault();
 
                                     TuningControlData aggregatePl2Control = (from item in this.tuningControls
-                                                                         where item.ControlId == 47u
+                                                                         where item.ControlId == (uint)TuningControlId.PackageShortTdpLimit
                                                                          select item).FirstOrDefault();
                                     if (smiPl2Control != null && aggregatePl2Control != null)
                                     {
@@ -194,7 +194,7 @@ namespace BravaRex.XtuApplication
                                     try
                                     {
                                         TuningControlData controlDataSetting = (from item in msrTuningControls
-                                                                                where item.ControlId == 47u
+                                                                                where item.ControlId == (uint)TuningControlId.PackageShortTdpLimit
                                                                                 select item).FirstOrDefault();
 
                                         if (controlDataSetting != null)
@@ -207,7 +207,7 @@ namespace BravaRex.XtuApplication
                                             if (controlDataSetting.Active.Equals(0.125m))
                                             {
                                                 TuningControlData smiControlDataValue = (from item in smiTuningControls
-                                                                                         where item.ControlId == 47u
+                                                                                         where item.ControlId == (uint)TuningControlId.PackageShortTdpLimit
                                                                                          select item).FirstOrDefault();
 
                                                 if (smiControlDataValue != null)
@@ -224,7 +224,7 @@ namespace BravaRex.XtuApplication
                                                     Log.LogInformation("Writing SMI value to MSR when PL2 is enabled and is Active value from MSR is set to 1");
 
                                                     TuningControlData SmiMsrPl2 = (from item in this.tuningControls
-                                                                                   where item.ControlId == 47u
+                                                                                   where item.ControlId == (uint)TuningControlId.PackageShortTdpLimit
                                                                                    select item).FirstOrDefault();
 
                                                     // SmiMsrPl2 is not null-checked, and a null here is

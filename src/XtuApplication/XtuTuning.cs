@@ -215,7 +215,7 @@ namespace BravaRex.XtuApplication
             // Control 63 decides which turbo controls survive: when it works at run time, the
             // separate turbo ratio controls are dropped; when it would need a reboot, control 63
             // itself is dropped.
-            ProposableTuningControl runtimeOverride = this.tuningControls.FirstOrDefault(v => v.ControlId == 63);
+            ProposableTuningControl runtimeOverride = this.tuningControls.FirstOrDefault(v => v.ControlId == (uint)TuningControlId.ProcessorERuntimeTurboOverride);
 
             if (runtimeOverride != null)
             {
@@ -227,7 +227,7 @@ namespace BravaRex.XtuApplication
                 else
                 {
                     Log.LogInformation("Run-time turbo override present, but run-time is unavailable. Removing run-time turbo override persistence control.");
-                    this.tuningControls.RemoveAll(v => v.ControlId == 63);
+                    this.tuningControls.RemoveAll(v => v.ControlId == (uint)TuningControlId.ProcessorERuntimeTurboOverride);
                 }
             }
 
