@@ -1,7 +1,7 @@
 /*
  * Stand-in for the Windows host library kernel32.dll (outside code, not part of this project).
  * Only SetThreadExecutionState is here, for MineMex's SleepCoverage under Mono; the dllmap in
- * 009_MineMex/MineMex.dll.config sends just that entry point to this library (libkernel32stub.so).
+ * src/MineMex/MineMex.dll.config sends just that entry point to this library (libkernel32stub.so).
  * There is no power manager to tell: the state is remembered per thread, as on Windows.
  */
 #include <stdint.h>
