@@ -12,7 +12,7 @@ namespace MineMex.Common
         /// The top uint values are reserved as sentinels: MaxValue means undefined, MaxValue - 1
         /// unlimited, MaxValue - 2 disabled. Real control values must stay below these.
         /// </summary>
-        public static uint TuningControlUndefinedValue { get { return Convert.ToUInt32((uint.MaxValue)); } }
+        public static uint TuningControlUndefinedValue { get { return uint.MaxValue; } }
         /// <summary>
         /// Monitor values use int.MaxValue as their sentinel, so a real reading must never equal
         /// it.

@@ -14,7 +14,7 @@ namespace MineMex.Common
         /// <returns>string key to use in a Dictionary Key-Value pair look up</returns>
         public static string ToServiceInformationKey(this IsoType type)
         {
-            // Must stay the exact inverse of IsoTypeIsoTypeFromServiceInformationKey; any key
+            // Must stay the exact inverse of IsoTypeFromServiceInformationKey; any key
             // added here must be added there too.
             switch (type)
             {

@@ -330,7 +330,7 @@ namespace MineMex.Common
         /// Returns false, after showing an error box, when any listed library fails signature
         /// validation; throws when the executable path has no parent directory.
         /// </summary>
-        public static bool CreateLogFile()
+        public static bool VerifyLibrarySignatures()
         {
             // Verifying .dll folder signature
             string exeDir = String.Empty;
@@ -351,7 +351,7 @@ namespace MineMex.Common
                     // Only files whose bare name is in dllList are checked, at any depth under the
                     // parent of the executable folder; a failing signature stops the scan at the
                     // first bad file.
-                    if (dllList.Contains(dllPath.Split('\\').LastOrDefault(), StringComparer.OrdinalIgnoreCase) && !validateSignature1.CreateLogFile(dllPath))
+                    if (dllList.Contains(dllPath.Split('\\').LastOrDefault(), StringComparer.OrdinalIgnoreCase) && !validateSignature1.VerifySignature(dllPath))
                     {
                         {
                             System.Windows.MessageBox.Show("XTU signature validation failed. One or more files does not have a valid signature!", "Permission Denied", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -372,7 +372,7 @@ namespace MineMex.Common
                 foreach (string dllPath in dllList)
                 {
                     filePath = Path.Combine(exeDir, dllPath);
-                    if (File.Exists(filePath) && !validateSignature2.CreateLogFile(filePath))
+                    if (File.Exists(filePath) && !validateSignature2.VerifySignature(filePath))
                     {
                         System.Windows.MessageBox.Show("XTU signature validation failed. One or more files does not have a valid signature!", "Permission Denied", MessageBoxButton.OK, MessageBoxImage.Error);
 

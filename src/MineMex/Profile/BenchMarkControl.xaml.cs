@@ -28,7 +28,7 @@ namespace MineMex.Profile
             // subscribed to the shared library.
             benchMarkControlLib.BenchmarkStarted += this.OnBenchStart;
             benchMarkControlLib.BenchmarkfullRunCompleted += this.OnBenchmarkfullRunCompleted;
-            benchMarkControlLib.BenchmarkFailed += this.OnBencmarkingLibFailed;
+            benchMarkControlLib.BenchmarkFailed += this.OnBenchmarkingLibFailed;
             benchMarkControlLib.BenchMarkPercentDone += this.OnBenchMarkPercentDone;
         }
 
@@ -224,7 +224,7 @@ namespace MineMex.Profile
             }
         }
 
-        private void OnBencmarkingLibFailed(BenchMarkFailure failure)
+        private void OnBenchmarkingLibFailed(BenchMarkFailure failure)
         {
             if (this.OnBenchmarkRunFailed != null)
             {

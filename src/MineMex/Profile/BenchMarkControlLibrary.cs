@@ -75,13 +75,13 @@ namespace MineMex.Profile
 
 #pragma warning disable 649  // This field isn't assigned to.
 
-        public event Action<XtuBenchmarkData> BenchmarkfullRunCompleted = param0 => { };
+        public event Action<XtuBenchmarkData> BenchmarkfullRunCompleted = _ => { };
 
-        public event Action<BenchMarkFailure> BenchmarkFailed = param0 => { };
+        public event Action<BenchMarkFailure> BenchmarkFailed = _ => { };
 
         public event Action BenchmarkStarted;
 
-        public event Action<double> BenchMarkPercentDone = param0 => { };
+        public event Action<double> BenchMarkPercentDone = _ => { };
 
 #pragma warning restore 649
 
@@ -172,7 +172,7 @@ namespace MineMex.Profile
             {
                 Initialize();
                 benchmarkLibrary.OnBenchmarkCompleted += this.BenchmarkOnceCompleted;
-                benchmarkLibrary.OnBenchmarkFailed += this.OnBenchmarkMangerFailed;
+                benchmarkLibrary.OnBenchmarkFailed += this.OnBenchmarkManagerFailed;
                 benchOnceInitialize = true;
             }
 
@@ -240,7 +240,7 @@ namespace MineMex.Profile
             }
         }
 
-        public void StopBench(bool canceledByuser)
+        public void StopBench(bool canceledByUser)
         {
             lock (lockObj)
             {
@@ -260,7 +260,7 @@ namespace MineMex.Profile
                 this.PercentDone = 0;
                 this.BenchMarkPercentDone(this.PercentDone);
 
-                if (canceledByuser)
+                if (canceledByUser)
                 {
                     this.BenchmarkFailed(BenchMarkFailure.BenchmarkCanceledByUser);
                 }
@@ -295,9 +295,7 @@ namespace MineMex.Profile
 
             // Uploads previousBenchResults, which are the last completed run's results. An empty
             // name falls back to the constant profile name.
-            HwbotProfileUploadStatus uploadStatus = benchmarkLibrary.UploadProfileToHWBOT(profileName, previousBenchResults);
-
-            return uploadStatus;
+            return benchmarkLibrary.UploadProfileToHWBOT(profileName, previousBenchResults);
         }
 
         public void SaveOldScore()
@@ -454,7 +452,7 @@ namespace MineMex.Profile
                 Log.LogInformation("After benchmarkLibrary.StartBenchmarkRun(): Result -> " + result);
                 if (!result)
                 {
-                    this.OnBenchmarkMangerFailed("The benchmark process did not start.");
+                    this.OnBenchmarkManagerFailed("The benchmark process did not start.");
                 }
 
                 return result;
@@ -465,13 +463,13 @@ namespace MineMex.Profile
                 Log.LogError(ex);
                 // A start exception goes through the same path as a failure reported by the
                 // library.
-                this.OnBenchmarkMangerFailed("Attempts to start the benchmark process failed. The benchmarking file may have been tampered with or gone missing.");
+                this.OnBenchmarkManagerFailed("Attempts to start the benchmark process failed. The benchmarking file may have been tampered with or gone missing.");
             }
 
             return false;
         }
 
-        private void OnBenchmarkMangerFailed(string error)
+        private void OnBenchmarkManagerFailed(string error)
         {
             try
             {
@@ -535,19 +533,17 @@ namespace MineMex.Profile
 
                         if (cpuTemp != 0)
                         {
-                            decimal tempCpuTemp = cpuTemp;
-
                             if (!cancelBenchmark)
                             {
                                 if (highestCpuTemperature == 0)
                                 {
-                                    highestCpuTemperature = tempCpuTemp;
+                                    highestCpuTemperature = cpuTemp;
                                 }
                                 else
                                 {
-                                    if (tempCpuTemp > highestCpuTemperature)
+                                    if (cpuTemp > highestCpuTemperature)
                                     {
-                                        highestCpuTemperature = tempCpuTemp;
+                                        highestCpuTemperature = cpuTemp;
                                     }
                                 }
                             }

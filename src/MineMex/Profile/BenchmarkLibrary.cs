@@ -68,7 +68,7 @@ namespace MineMex.Profile
         /// <summary>
         /// Benchmark result comparison data instance
         /// </summary>
-        private XtuBenchmarkData benchMarkRsultsSaved = default(XtuBenchmarkData);
+        private XtuBenchmarkData benchMarkResultsSaved = default(XtuBenchmarkData);
 
         /// <summary>
         /// Profile library instance
@@ -126,12 +126,12 @@ namespace MineMex.Profile
         {
             get
             {
-                return this.benchMarkRsultsSaved;
+                return this.benchMarkResultsSaved;
             }
 
             set
             {
-                this.benchMarkRsultsSaved = value;
+                this.benchMarkResultsSaved = value;
             }
         }
 
@@ -777,10 +777,10 @@ namespace MineMex.Profile
         /// <summary>
         /// Uploads the profile to H W B o t.
         /// </summary>
-        /// <param name="profileId">The profile identifier.</param>
+        /// <param name="profileName">Name of the profile.</param>
         /// <param name="benchmarkData">The benchmark data.</param>
         /// <returns>Returns the HWBOT Status</returns>
-        HwbotProfileUploadStatus UploadProfileToHWBOT(string profileId, XtuBenchmarkData benchmarkData);
+        HwbotProfileUploadStatus UploadProfileToHWBOT(string profileName, XtuBenchmarkData benchmarkData);
     }
 
     /// <summary>

@@ -62,8 +62,8 @@ namespace MineMex.Profile
         /// <summary>
         /// Uploads the profile to HWBOT for online comparison.
         /// </summary>
-        /// <param name="profileId">The profile identifier.</param>
+        /// <param name="profileName">Name of the profile.</param>
         /// <returns>Returns the HWBOT Status</returns>
-        HwbotProfileUploadStatus CompareOnline(string profileId);
+        HwbotProfileUploadStatus CompareOnline(string profileName);
     }
 }

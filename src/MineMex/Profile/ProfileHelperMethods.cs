@@ -395,11 +395,10 @@ namespace MineMex.Profile
                 TuningControlItem controlForUnits = GetTuningControls().FirstOrDefault(p => p.Id == curControl.Id.ToString());
                 if (controlForUnits != null && !string.IsNullOrEmpty(controlForUnits.Name))
                 {
-                    decimal cval = curControl.ActiveValue;
                     // Only controls whose raw active value differs from the cached value are
                     // re-formatted. The cached value is in display units, for example volts, so
                     // voltage controls will usually compare as changed.
-                    if (!cval.Equals(controlForUnits.ActiveValue.Value))
+                    if (!curControl.ActiveValue.Equals(controlForUnits.ActiveValue.Value))
                     {
                         controlForUnits.ActiveValue = CreateTuningValue(curControl.Id, curControl.ActiveValue, controlForUnits.Units, controlForUnits.Enumeration, controlForUnits.Ratio, controlForUnits.TrailLength, true);
                     }
@@ -638,7 +637,7 @@ namespace MineMex.Profile
                 }
             }
             else if (value.Equals((decimal)Constants.TuningControlUnlimitedValue) ||
-                ((id == 47 || id == 48) && value > 1000.0m))
+                ((id == (uint)TuningControlId.PackageShortTdpLimit || id == (uint)TuningControlId.PackageTdpLimit) && value > 1000.0m))
             {
                 display = "Unlimited";
             }
@@ -744,7 +743,7 @@ namespace MineMex.Profile
                 {
                     // The static lastValue is shared by 47 and 48, so whichever of them is read
                     // last wins; an empty supported list gives zero.
-                    if (control.Id == 47 || control.Id == 48)
+                    if (control.Id == (uint)TuningControlId.PackageShortTdpLimit || control.Id == (uint)TuningControlId.PackageTdpLimit)
                         lastValue = control.SupportedValues.LastOrDefault(); 
 
                     TuningControlItem newControl = new TuningControlItem();

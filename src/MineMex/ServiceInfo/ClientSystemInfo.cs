@@ -212,7 +212,7 @@ namespace MineMex.ServiceInfo
                     bool avx512Disabled = serviceInfoLibrary.Processor.IsAVX512Disabled();
                     // These flags are all read before any row is written, so an exception from one
                     // of them skips the core count rows that depend on hybridArchitecture.
-                    bool underVoltProtectionEnabled = serviceInfoLibrary.Processor.IsUnderVoltProtectionEnabled(); ;
+                    bool underVoltProtectionEnabled = serviceInfoLibrary.Processor.IsUnderVoltProtectionEnabled();
                     if (hybridArchitecture)
                     {
                         _cachedSystemInfo.Add(new ClientSystemInfoItem("Processor", "ProcessorPhysicalCpuECores", "Physical CPU E-Cores", (physicalCpuEfficientCoreCount), string.Empty, 0, 8));
@@ -478,8 +478,7 @@ namespace MineMex.ServiceInfo
                     // the instance's position, not its position among instances that have a value.
                     if (obj.GetPropertyValue(property) != null && count == index)
                     {
-                        var prop = obj.GetPropertyValue(property).ToString();
-                        return prop;
+                        return obj.GetPropertyValue(property).ToString();
                     }
 
                     count++;

@@ -776,11 +776,11 @@ namespace MineMex.ServiceInfo
                     }
                     // A missing version from the service falls back to the version of the service
                     // executable on disk.
-                    return SetXtuVersionFromExeAssembly();
+                    return GetXtuVersionFromExeAssembly();
                 }
                 catch (Exception)
                 {
-                    return SetXtuVersionFromExeAssembly();
+                    return GetXtuVersionFromExeAssembly();
                 }
             }
 
@@ -789,7 +789,7 @@ namespace MineMex.ServiceInfo
              * cannot be obtained through the service, to prevent a mismatch between the Client binaries and
              * Service binaries.
              */
-            public string SetXtuVersionFromExeAssembly()
+            public string GetXtuVersionFromExeAssembly()
             {
                 string xtuprogram_filesservice_directory = BravaRex.Common.FileSystemCommon.XtuProgramFilesServiceDirectory;
                 string exePath = System.IO.Path.Combine(xtuprogram_filesservice_directory, "XtuService.exe");
@@ -831,8 +831,7 @@ namespace MineMex.ServiceInfo
             {
                 // This reads the same key as GetOverclockingClientVersion, so both methods return
                 // the same value.
-                string SDKVersion = TryLookupItem("ClientVersion", out string result) ? result : null; //return the result or null
-                return SDKVersion;
+                return TryLookupItem("ClientVersion", out string result) ? result : null;
             }
 
             [Obsolete("XTU no longer has a driver",true)]

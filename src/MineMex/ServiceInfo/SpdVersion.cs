@@ -15,7 +15,7 @@ namespace MineMex.ServiceInfo
         public override string ToString()
         {
             // Formats as "Major.Minor", so Major 1 and Minor 3 give "1.3", with no padding.
-            return string.Format("{0}.{1}", (object)Major, (object)Minor);
+            return string.Format("{0}.{1}", Major, Minor);
         }
     }
 }

@@ -220,7 +220,7 @@ namespace MineMex.SoftwareTrustVerification
       }
     }
 
-    public static bool CreateLogFile()
+    public static bool VerifyInstalledFileSignatures()
     {
       bool verificationsSucceeded = true;
       string xtuLaunchDirectory = PARENTLAUNCHDIR;
@@ -234,7 +234,7 @@ namespace MineMex.SoftwareTrustVerification
         {
           if (dllList.Contains(fileName.Split('\\').LastOrDefault(), StringComparer.OrdinalIgnoreCase))
           {
-            if (!target.CreateLogFile(fileName))
+            if (!target.VerifySignature(fileName))
             {
               verificationsSucceeded = false;
               break;
@@ -265,12 +265,12 @@ namespace MineMex.SoftwareTrustVerification
       return verificationsSucceeded;
     }
 
-    public bool CreateLogFile(string filePath)
+    public bool VerifySignature(string filePath)
     {
       return VerifyDigitalSignature(filePath);
     }
 
-    // Helper method for CreateLogFile to verify that each specified file is signed
+    // Helper method for VerifyInstalledFileSignatures to verify that each specified file is signed
     private static bool VerifyFilesInList(List<string> fileNames, string directoryPath)
     {
       bool verificationsSucceeded = true;
@@ -282,7 +282,7 @@ namespace MineMex.SoftwareTrustVerification
         filePath = Path.Combine(directoryPath, fileName);
         if (File.Exists(filePath))
         {
-          if (!target.CreateLogFile(filePath))
+          if (!target.VerifySignature(filePath))
           {
             verificationsSucceeded = false;
             break;

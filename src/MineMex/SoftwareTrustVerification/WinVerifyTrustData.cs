@@ -53,7 +53,7 @@ namespace MineMex.SoftwareTrustVerification
          */
 
         public WinVerifyTrustDataChoice UnionChoice;                   //dwUnionChoice
-        public IntPtr/*hereWVTwinTrustFileInfo*/               UnionPointer;               //pFile
+        public IntPtr/*WINTRUST_FILE_INFO*/   UnionPointer;               //pFile
         public WinVerifyTrustDataStateAction StateAction;                     //dwStateAction
         public IntPtr/*HANDLE*/     StateData;                      //hWVTStateData
         [MarshalAs(UnmanagedType.LPWStr)]

@@ -83,8 +83,7 @@ namespace MineMex.StressTesting
         {
             get
             {
-                string outputPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                return outputPath;
+                return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             }
         }
 

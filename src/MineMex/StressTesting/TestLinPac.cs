@@ -75,7 +75,7 @@ namespace MineMex.StressTesting
             {
                 // The efficient core count is added on top of the logical count, and the sum is
                 // used as the thread count.
-                this.numLogicalCores = (uint)ServiceInfo.ServiceInfoLibrary.Instance.Processor.GetLogicalCpuCoreCount() + (uint)ServiceInfo.ServiceInfoLibrary.Instance.Processor.GetPhysicalCpuEfficientCoreCount();
+                this.numLogicalCores = ServiceInfo.ServiceInfoLibrary.Instance.Processor.GetLogicalCpuCoreCount() + ServiceInfo.ServiceInfoLibrary.Instance.Processor.GetPhysicalCpuEfficientCoreCount();
             }
             catch (Exception e)
             {
@@ -101,8 +101,7 @@ namespace MineMex.StressTesting
         protected override List<string> GetProcessArgs()
         {
             // Generate the LINPACK input file.
-            string path = linpack_input_file;
-            string filePath = path;
+            string filePath = linpack_input_file;
 
             // Obtain the amount of memory in the system
             ulong freeMemory = 0;
