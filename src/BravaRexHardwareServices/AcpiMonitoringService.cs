@@ -23,31 +23,31 @@ namespace BravaRex.HardwareServices
         /// Code used to get the thermal monitoring period 
         /// </summary>        
         private readonly uint ctlCodeGetSamplingPeriod = DriverHelpers.CTL_CODE(
-            34, 2048, 0, 0);
+            DriverHelpers.FILE_DEVICE_UNKNOWN, 2048, 0, 0);
 
         /// <summary>
         /// Code used to retrieve thermal monitoring data.
         /// </summary>
         private readonly uint ctlCodeGetTemperatureData = DriverHelpers.CTL_CODE(
-            34, 2050, 0, 0);
+            DriverHelpers.FILE_DEVICE_UNKNOWN, 2050, 0, 0);
 
         /// <summary>
         /// Code used to retrieve the total number of temperature monitors
         /// </summary>
-        private readonly uint ctlCodeGetTempMonitorCount = DriverHelpers.CTL_CODE(34, 2053, 0, 0);
+        private readonly uint ctlCodeGetTempMonitorCount = DriverHelpers.CTL_CODE(DriverHelpers.FILE_DEVICE_UNKNOWN, 2053, 0, 0);
 
         /// <summary>
-        /// The voltage, fan and count control codes all use device type 34 with different function
-        /// numbers, and each must match the number the driver expects.
+        /// The voltage, fan and count control codes all use device type FILE_DEVICE_UNKNOWN with
+        /// different function numbers, and each must match the number the driver expects.
         /// </summary>
         private readonly uint ctlCodeGetVoltageData = DriverHelpers.CTL_CODE(
-            34, 2051, 0, 0);
+            DriverHelpers.FILE_DEVICE_UNKNOWN, 2051, 0, 0);
 
-        private readonly uint ctlCodeGetVoltMonitorCount = DriverHelpers.CTL_CODE(34, 2052, 0, 0);
+        private readonly uint ctlCodeGetVoltMonitorCount = DriverHelpers.CTL_CODE(DriverHelpers.FILE_DEVICE_UNKNOWN, 2052, 0, 0);
 
-        private readonly uint ctlCodeGetFanSpeedData = DriverHelpers.CTL_CODE(34, 2059, 0, 0);
+        private readonly uint ctlCodeGetFanSpeedData = DriverHelpers.CTL_CODE(DriverHelpers.FILE_DEVICE_UNKNOWN, 2059, 0, 0);
 
-        private readonly uint ctlCodeGetFanMonitorCount = DriverHelpers.CTL_CODE(34, 2060, 0, 0);
+        private readonly uint ctlCodeGetFanMonitorCount = DriverHelpers.CTL_CODE(DriverHelpers.FILE_DEVICE_UNKNOWN, 2060, 0, 0);
 
         /// <summary>
         /// Initializes a new instance of the AcpiMonitoringService class.

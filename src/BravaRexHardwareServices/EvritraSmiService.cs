@@ -97,20 +97,17 @@ namespace BravaRex.HardwareServices
         /// </summary>
         public uint GetSystemIdentity(ushort port)
         {
-            OutputData outputData = GenericSmiRead(GetIdentitySubFunction, port);
-            return outputData.ReadData;
+            return GenericSmiRead(GetIdentitySubFunction, port).ReadData;
         }
 
         public uint GetMaximumProfile(ushort port)
         {
-            OutputData outputData = GenericSmiRead(GetMaxProfileSubFunction, port);
-            return outputData.ReadData;
+            return GenericSmiRead(GetMaxProfileSubFunction, port).ReadData;
         }
 
         public uint GetActiveLedColor(ushort port)
         {
-            var outputData = GenericSmiRead(GetLedColorSubFunction, port);
-            return outputData.ReadData;
+            return GenericSmiRead(GetLedColorSubFunction, port).ReadData;
         }
 
         public void SetActiveLedColor(ushort port, uint colorCode)

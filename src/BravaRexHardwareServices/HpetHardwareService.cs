@@ -130,12 +130,12 @@ namespace BravaRex.HardwareServices
                     uint cbReturned = 0;
                     // The output buffer is sized from the bit count, so it is eight times the
                     // requested byte width; a 4-byte read allocates 32 bytes.
-                    byte[] MsrBytes2Return = new byte[readData.ReadLength];
+                    byte[] hpetBytes2Return = new byte[readData.ReadLength];
 
                     long result = biosDriver.DeviceIoControl( IOCTL_BIOSVAR_HPET_OFFSET_READ, buffer,
                         (uint)buffer.Length,
-                        ref MsrBytes2Return,
-                        (uint)MsrBytes2Return.Length,
+                        ref hpetBytes2Return,
+                        (uint)hpetBytes2Return.Length,
                         ref cbReturned,
                         IntPtr.Zero);
 
@@ -147,7 +147,7 @@ namespace BravaRex.HardwareServices
                         throw new DriverAccessException("HPET offset read query failed.");
                     }
 
-                    return MsrBytes2Return;
+                    return hpetBytes2Return;
                 }
             }
             catch (Exception ex)

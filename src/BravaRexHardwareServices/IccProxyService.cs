@@ -146,7 +146,7 @@ namespace BravaRex.HardwareServices
                     else
                     {
                         // Without the proxy the steps are computed: with min 100000000, the next
-                        // is 100200000... no, 100100000, then 100200000, and so on up to max.
+                        // is 100100000, then 100200000, and so on up to max.
                         nextFrequency = clockRanges.FrequencyMin + BclkMultiplier;
                     }
 
@@ -279,7 +279,7 @@ namespace BravaRex.HardwareServices
                 GetClockFrequencies(clockId);
             }
 
-            // Starts as unsupported so that, if the proxy call throws, control falls into the
+            // Starts as data-not-available so that, if the proxy call throws, control falls into the
             // extended branch below.
             _ICC_LIB_STATUS result = _ICC_LIB_STATUS.ICC_LIB_STATUS_DATA_NOT_AVAILABLE;
 
@@ -390,7 +390,7 @@ namespace BravaRex.HardwareServices
                 }
             }
             // Covers both a failed write and a first read that failed with a status other than
-            // unsupported.
+            // data-not-available.
             if (result != _ICC_LIB_STATUS.ICC_LIB_STATUS_SUCCESS)
             {
                 throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, "Failed at SetRuntimeClockSetting: {0}", result));

@@ -23,7 +23,7 @@ namespace BravaRex.HardwareServices
         {
             // The graphics TCC (temperature target) offset reads as 255 and every other offset reads as 0,
             // whatever width is asked for.
-            return offset == MchBarOffset.GraphicsTccOffset ? (uint)Byte.MaxValue : (uint)0x0;
+            return offset == MchBarOffset.GraphicsTccOffset ? (uint)Byte.MaxValue : 0;
         }
 
         /// <summary>

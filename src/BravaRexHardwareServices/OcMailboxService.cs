@@ -169,11 +169,11 @@ namespace BravaRex.HardwareServices
        /// <param name="command">Mailbox command</param>
        /// <param name="param1">Mailbox first parameter</param>
        /// <param name="param2">Mailbox second parameter</param>
-       /// <param name="affinty">The cores to execute the write on</param>
+       /// <param name="affinity">The cores to execute the write on</param>
        /// <returns>The result of the mailbox write</returns>
-        public uint WriteMultiCoreMailbox(ulong data, byte command, byte param1, byte param2, ulong affinty)
+        public uint WriteMultiCoreMailbox(ulong data, byte command, byte param1, byte param2, ulong affinity)
         {
-            MailboxResponse response = this.SubmitMailboxCommand(false, true, command, param1, param2, affinty, data);
+            MailboxResponse response = this.SubmitMailboxCommand(false, true, command, param1, param2, affinity, data);
             return response.CompletionCode;
         }
 
@@ -218,8 +218,7 @@ namespace BravaRex.HardwareServices
             // Workaround for AVXYRATIO
             if (!isReadOnly && command == (byte)MailboxCommand.WriteRatioOffset)
             {
-                ulong avxValue = data;
-                data = AvxControlWriteMask & avxValue;
+                data = AvxControlWriteMask & data;
             }
 
             // The packed layout sets bit 63 (run/busy), command in bits 32-39, param1 in 40-47,
@@ -339,7 +338,7 @@ namespace BravaRex.HardwareServices
                 catch (Exception e)
                 {
                     // Timeouts and write failures also end here; the caller only sees them through
-                    // the CommandError completion code.
+                    // the MailboxFailure completion code.
                     Log.LogError(e + "Exception thrown during mailbox command submission");
                 }
             }

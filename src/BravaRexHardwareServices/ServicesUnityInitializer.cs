@@ -184,17 +184,17 @@ namespace BravaRex.HardwareServices
             IoC.RegisterInstance(smiService);
 
             // Built with the parameterless constructor, unlike the ACPI table stub below.
-            var hecService = new XmlAcpiStub() as IAcpiMonitoringService;
+            var monitoringService = new XmlAcpiStub() as IAcpiMonitoringService;
             if (simulateAcpiMonitoring)
             {
-                hecService = systemSimulator;
+                monitoringService = systemSimulator;
             }
             else if (acpi != null)
             {
-                hecService = new AcpiMonitoringService(acpi);
+                monitoringService = new AcpiMonitoringService(acpi);
             }
 
-            IoC.RegisterInstance(hecService);
+            IoC.RegisterInstance(monitoringService);
 
             Log.LogImportant("Starting ACPI Initialization");
             var acpiService = new XmlAcpiStub(null) as IAcpiHardwareService;

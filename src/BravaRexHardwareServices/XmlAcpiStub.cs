@@ -53,10 +53,10 @@ namespace BravaRex.HardwareServices
             // reports it.
             Contract.Assert(stubDocument != null, "Returned xml document must not be null");
 
-            var sciAttr = stubDocument.Attribute("smiCommand");
-            if (sciAttr != null)
+            var smiCommandAttr = stubDocument.Attribute("smiCommand");
+            if (smiCommandAttr != null)
             {
-                smiCommandValue = Convert.ToUInt32(sciAttr.Value);
+                smiCommandValue = Convert.ToUInt32(smiCommandAttr.Value);
             }
 
             foreach (var controlElement in stubDocument.Elements("control"))

@@ -1,5 +1,4 @@
 #define CODE_ANALYSIS
-#define CODE_ANALYSIS
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
@@ -691,8 +690,7 @@ namespace BravaRex.HardwareServices.SystemSimulator
                     // Random.Next has an exclusive upper bound, so SimulationMax itself is never
                     // returned, and it throws when Max is less than Min. A new Random on each call
                     // can repeat values when calls come close together.
-                    var newValue = (uint)rand.Next((int)item.SimulationMin, (int)item.SimulationMax);
-                    acpi.CurrentValue = newValue;
+                    acpi.CurrentValue = (uint)rand.Next((int)item.SimulationMin, (int)item.SimulationMax);
                 }
 
                 output.Add(acpi);
@@ -716,8 +714,7 @@ namespace BravaRex.HardwareServices.SystemSimulator
 
                 if (item.SimulateMonitor)
                 {
-                    var newValue = (uint)rand.Next((int)item.SimulationMin, (int)item.SimulationMax);
-                    acpi.CurrentValue = newValue;
+                    acpi.CurrentValue = (uint)rand.Next((int)item.SimulationMin, (int)item.SimulationMax);
                 }
 
                 output.Add(acpi);
@@ -743,8 +740,7 @@ namespace BravaRex.HardwareServices.SystemSimulator
 
                 if (item.SimulateMonitor)
                 {
-                    var newValue = (uint)rand.Next((int)item.SimulationMin, (int)item.SimulationMax);
-                    acpi.CurrentValue = newValue;
+                    acpi.CurrentValue = (uint)rand.Next((int)item.SimulationMin, (int)item.SimulationMax);
                 }
 
                 output.Add(acpi);
@@ -897,15 +893,15 @@ namespace BravaRex.HardwareServices.SystemSimulator
 
         public uint ReadMailbox(byte command, byte param1, byte param2)
         {
-            uint errorCode = 0;
+            uint value = 0;
             var item = rawOcMailboxCmdItems.FirstOrDefault(v => v.ActualReadCommand == command && v.ActualParam1 == param1 && v.ActualParam2 == param2);
             if (item != null)
             {
-                errorCode = item.ActualExpectedReturn;
+                value = item.ActualExpectedReturn;
             }
 
             // A command that matches no row reads as 0.
-            return errorCode;
+            return value;
         }
 
         public uint ReadMultiCoreMailbox(byte command, byte param1, byte param2, ulong affinity)
@@ -917,7 +913,7 @@ namespace BravaRex.HardwareServices.SystemSimulator
         {
             // 0xFE means the command is not a defined MailboxCommand value; 0xFF means it is
             // defined but no row matches its parameters.
-            uint errorCode = (uint)0xFE;
+            uint errorCode = (uint)MailboxCompletionCode.UnsupportedCmd;
 
             var names = Enum.GetNames(typeof(MailboxCommand));
             var commandName = ((MailboxCommand)command).ToString();
@@ -934,7 +930,7 @@ namespace BravaRex.HardwareServices.SystemSimulator
                 }
                 else
                 {
-                    errorCode = 0xFF;
+                    errorCode = (uint)MailboxCompletionCode.MailboxFailure;
                 }
             }
 

@@ -20,7 +20,7 @@ namespace BravaRex.HardwareServices.SystemSimulator
         /// </summary>
         public ulong ActualValue
         {
-            get { return (ulong)TableReader.ParseNumber(this.Value); }
+            get { return TableReader.ParseNumber(this.Value); }
         }
     }
 }
