@@ -67,13 +67,13 @@ namespace IXVEVO.Omen.UpdatesModule.ViewModels
 
             // The subscription is made in the constructor, so progress events reach this view
             // model even before navigation sets the platform info.
-            CommonPubSubEvent<InstallProgressObject>.Instance.Subscribe(OnInstallProgerssing);
+            CommonPubSubEvent<InstallProgressObject>.Instance.Subscribe(OnInstallProgressing);
         }
         /// <summary>
         /// Runs on the UI thread because the model publishes through the dispatcher. MenuStatus
         /// values are used as 0 = waiting, 1 = current and 2 = finished.
         /// </summary>
-        private async void OnInstallProgerssing(InstallProgressObject obj)
+        private async void OnInstallProgressing(InstallProgressObject obj)
         {
             UpdateProgress = obj.Progress;
             UpdatesDescription = obj.Description;

@@ -59,7 +59,7 @@ namespace IXVEVO.Omen.UpdatesModule.Models
             // The countdown starts at 70 seconds and the progress starts at 20%. Each item moves
             // both toward their end values.
             int remainIdx = 70;
-            int prograssIdx = 20;
+            int progressIdx = 20;
             string cmdPath = string.Empty;
             string uiMapStr = string.Empty;
 
@@ -84,7 +84,7 @@ namespace IXVEVO.Omen.UpdatesModule.Models
                             SendUpdateEvent(new InstallProgressObject
                             {
                                 RemainingSeconds = remainIdx,
-                                Progress = prograssIdx,
+                                Progress = progressIdx,
                                 Category = sw.Category,
                                 Status = CategoryUpdatesStatus.Fail,
                                 Description = uiMapStr
@@ -114,7 +114,7 @@ namespace IXVEVO.Omen.UpdatesModule.Models
                             SendUpdateEvent(new InstallProgressObject
                             {
                                 RemainingSeconds = remainIdx,
-                                Progress = prograssIdx,
+                                Progress = progressIdx,
                                 Category = sw.Category,
                                 Status = CategoryUpdatesStatus.Fail,
                                 Description = uiMapStr
@@ -145,7 +145,7 @@ namespace IXVEVO.Omen.UpdatesModule.Models
                         SendUpdateEvent(new InstallProgressObject
                         {
                             RemainingSeconds = remainIdx,
-                            Progress = prograssIdx,
+                            Progress = progressIdx,
                             Category = sw.Category,
                             Status = CategoryUpdatesStatus.Fail,
                             Description = uiMapStr
@@ -162,7 +162,7 @@ namespace IXVEVO.Omen.UpdatesModule.Models
                     SendUpdateEvent(new InstallProgressObject
                     {
                         RemainingSeconds = remainIdx,
-                        Progress = prograssIdx,
+                        Progress = progressIdx,
                         Category = sw.Category,
                         Status = CategoryUpdatesStatus.Updating,
                         Description = uiMapStr
@@ -177,7 +177,7 @@ namespace IXVEVO.Omen.UpdatesModule.Models
                         SendUpdateEvent(new InstallProgressObject
                         {
                             RemainingSeconds = remainIdx,
-                            Progress = prograssIdx,
+                            Progress = progressIdx,
                             Category = sw.Category,
                             Status = CategoryUpdatesStatus.Fail,
                             Description = uiMapStr
@@ -192,11 +192,11 @@ namespace IXVEVO.Omen.UpdatesModule.Models
                     // 70 → 53, and progress goes 20 → 35 (20 + 60/4). Integer division makes
                     // progress move toward 80 without reaching it; the final event sets 100.
                     remainIdx -= remainIdx / platformInfo.SWList.Count;
-                    prograssIdx += ((80 - prograssIdx) / platformInfo.SWList.Count);
+                    progressIdx += ((80 - progressIdx) / platformInfo.SWList.Count);
                     SendUpdateEvent(new InstallProgressObject
                     {
                         RemainingSeconds = remainIdx,
-                        Progress = prograssIdx,
+                        Progress = progressIdx,
                         Category = sw.Category,
                         Status = CategoryUpdatesStatus.Updating,
                         Description = uiMapStr
