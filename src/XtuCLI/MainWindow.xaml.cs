@@ -77,7 +77,7 @@ namespace XtuCLI
             if (hmenu != IntPtr.Zero)
             {
                 // Greying SC_CLOSE by command disables the system-menu Close entry and the
-                // title-bar X together. The shown code never re-enables it, so the window closes
+                // title-bar X together. Nothing re-enables it, so the window closes
                 // only through CloseButton or WM_XTUBENCHMARK_CLOSE.
                 EnableMenuItem(hmenu, SC_CLOSE, MF_BYCOMMAND | MF_GRAYED | MF_DISABLED);
             }
@@ -130,7 +130,7 @@ namespace XtuCLI
                     {
                         this.benchmarkingScore.Text = "--";
                         this.maximumFrequency.Text = "--";
-                        this.highestCpuFrequency.Text = "--";
+                        this.highestCpuTemperature.Text = "--";
                         this.HwbotControl.IsEnabled = false;
                     });
                     break;
@@ -139,7 +139,7 @@ namespace XtuCLI
                     {
                         this.benchmarkingScore.Text = "Error";
                         this.maximumFrequency.Text = "Error";
-                        this.highestCpuFrequency.Text = "Error";
+                        this.highestCpuTemperature.Text = "Error";
                         this.HwbotControl.IsEnabled = false;
                     });
                     break;
@@ -148,7 +148,7 @@ namespace XtuCLI
                     {
                         this.benchmarkingScore.Text = "--";
                         this.maximumFrequency.Text = "--";
-                        this.highestCpuFrequency.Text = "--";
+                        this.highestCpuTemperature.Text = "--";
                         this.HwbotControl.IsEnabled = false;
                     });
                     break;
@@ -162,28 +162,26 @@ namespace XtuCLI
         /// <summary>
         /// Updates the score in the labels
         /// </summary>
-        /// <param name="benchResultsList">The XtuBenchmarkData amd score results after the run ends</param>
-        private void CaptureBenchResults(XtuBenchmarkData benchResultsList)
+        /// <param name="benchResults">The XtuBenchmarkData amd score results after the run ends</param>
+        private void CaptureBenchResults(XtuBenchmarkData benchResults)
         {
             // The label updates are queued on the dispatcher, but the static copy below is written
             // at once on the calling thread.
             this.Dispatcher.BeginInvoke((System.Threading.ThreadStart)delegate
             {
-                this.benchmarkingScore.Text = benchResultsList.BenchmarkScore+ " Marks";
+                this.benchmarkingScore.Text = benchResults.BenchmarkScore+ " Marks";
                 // Math.Round to two places, e.g. 4712.456 gives "4712.46 MHz". Exact midpoints
                 // round to even.
-                this.maximumFrequency.Text = Math.Round(benchResultsList.MaxCpuFrequency, 2) + " MHz";
-                // The highestCpuFrequency block shows the temperature, as the XAML label beside it
-                // says.
-                this.highestCpuFrequency.Text = Math.Round(benchResultsList.HighestCpuTemperature, 2) + " °C";
+                this.maximumFrequency.Text = Math.Round(benchResults.MaxCpuFrequency, 2) + " MHz";
+                this.highestCpuTemperature.Text = Math.Round(benchResults.HighestCpuTemperature, 2) + " °C";
                 // Upload is enabled only after a completed run. Every failure path and the
                 // constructor leave it disabled.
                 this.HwbotControl.IsEnabled = true;
             });
 
-            benchmarkRunResult.BenchmarkScore = benchResultsList.BenchmarkScore;
-            benchmarkRunResult.MaxCpuFrequency = benchResultsList.MaxCpuFrequency;
-            benchmarkRunResult.HighestCpuTemperature = benchResultsList.HighestCpuTemperature;
+            benchmarkRunResult.BenchmarkScore = benchResults.BenchmarkScore;
+            benchmarkRunResult.MaxCpuFrequency = benchResults.MaxCpuFrequency;
+            benchmarkRunResult.HighestCpuTemperature = benchResults.HighestCpuTemperature;
 
             // This hide request is queued after the label update at the same priority, so the
             // scores are set before ScoreGrid shows again.
