@@ -466,7 +466,7 @@ namespace BravaRex.XtuApplication
             }
 
             // Disable Energy Efficiency
-            this.tuningAggregator.Write(110, XtuHardwareConstants.EnergyEfficiencyDiable, false);
+            this.tuningAggregator.Write(110, XtuHardwareConstants.EnergyEfficiencyDisable, false);
 
             Log.LogImportant("Proposal changes {0} control(s), and {1} a reboot", changeList.Count(), needAsyncActivation ? "requires" : "does not require");
             bool allWriteSuccess = true;

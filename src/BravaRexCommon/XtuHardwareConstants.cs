@@ -9,7 +9,7 @@ namespace BravaRex.Common
         public const int XtuTuningDelay = 50;
 
         /// <summary>The value of the energy-efficiency control that disables it.</summary>
-        public const uint EnergyEfficiencyDiable = 0;
+        public const uint EnergyEfficiencyDisable = 0;
 
         /// <summary>The value of the RSR control that disables it.</summary>
         public const decimal RsrDisable = 0;
